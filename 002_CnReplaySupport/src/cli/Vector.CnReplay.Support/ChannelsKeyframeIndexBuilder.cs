@@ -1,0 +1,3 @@
+namespace Vector.CnReplay.Support;
+
+internal sealed record ReadWindow(int Round, int StartMs, int EndMs);

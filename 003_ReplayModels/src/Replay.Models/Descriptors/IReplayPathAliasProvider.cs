@@ -1,0 +1,6 @@
+namespace Replay.Models.Descriptors;
+
+public interface IReplayPathAliasProvider
+{
+    string? GetAlternatePath(string path);
+}

@@ -1,0 +1,7 @@
+namespace Replay.Models.Diagnostics;
+
+public enum ReplayReadStatus
+{
+    Completed,
+    CompletedWithWarnings,
+}
