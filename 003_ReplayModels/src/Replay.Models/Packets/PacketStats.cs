@@ -1,0 +1,3 @@
+namespace Replay.Models.Packets;
+
+public sealed record PacketStats(int PacketCount);
