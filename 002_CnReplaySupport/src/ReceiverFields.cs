@@ -91,7 +91,7 @@ internal static class ReceiverFields
         result.AddSubobjectClassPath("JammedCharacterComponent", Jammed);
         return result;
     }
-    private sealed class InventoryDescriptor(ExportGroupDescriptor inner) : ExportGroupDescriptor(inner.GroupPath, inner.Category, inner.GroupKind, inner.StableStreamGrammar, null, null, inner.Fields.Where(f => f.Handle != 26).ToArray())
+    private sealed class InventoryDescriptor(ExportGroupDescriptor inner) : ExportGroupDescriptor(inner.GroupPath, inner.Category, inner.GroupKind, inner.StableStreamGrammar, null, null, inner.Fields.Where(f => f.Handle != 26).Append(Field(26, "SlotModifiers", false)).ToArray())
     { public override object CreatePayloadInstance() => inner.CreatePayloadInstance(); }
     private static FieldDescriptor Field(uint handle, string export, bool jammers) => new()
     {

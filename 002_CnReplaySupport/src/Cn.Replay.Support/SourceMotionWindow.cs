@@ -31,10 +31,10 @@ internal sealed class SourceMotionWindow : IReplayEventSink
     public SourceMotionWindow(ReadWindow[] windows,SourceMotionBinding[] bindings,int pawnMovementSamplingMs=0,
         int observationLimit=65536)
     { readWindows=windows;motionBindings=bindings;movementSamplingMs=pawnMovementSamplingMs;rowLimit=observationLimit;rows=[];
-      effectPaths=new(motionBindings.SelectMany(b=>b.EffectPaths??[]),StringComparer.Ordinal);
-      proofPaths=new(motionBindings.Where(b=>b.EffectPathProof).SelectMany(b=>b.EffectPaths??[]),StringComparer.Ordinal);
-      effectPrefixes=motionBindings.SelectMany(b=>b.EffectPrefixes??[]).Distinct().ToArray();
-      captureAssetProof=motionBindings.Any(b=>b.EffectPathProof);
+      effectPaths=new(motionBindings.SelectMany(b=>b.FxSpawnFunctions??[]),StringComparer.Ordinal);
+      proofPaths=new(motionBindings.Where(b=>b.BeginWithFunctions).SelectMany(b=>b.FxSpawnFunctions??[]),StringComparer.Ordinal);
+      effectPrefixes=motionBindings.SelectMany(b=>b.NameContains??[]).Distinct().ToArray();
+      captureAssetProof=motionBindings.Any(b=>b.BeginWithFunctions);
       captureReclaim=motionBindings.Any(b=>b.Path=="/Game/Characters/AggroBot/S0/Ability_E/Projectile_E_Aggrobot_DiscTurret_PowerWave.Projectile_E_Aggrobot_DiscTurret_PowerWave_C");
       sourceAssets=new();activeEffects=new();stoppedEffects=new();}
 
@@ -54,7 +54,7 @@ internal sealed class SourceMotionWindow : IReplayEventSink
       SourceMotionCapture.ConfigureStops(descriptors,bindings);
       IReplayEventSink events=bindings.Any(p=>p.Kind=="pawn")?new ValorantEventEnricher(sink):sink;
       return SelectedPrefixReader.Read(input,windows,sample,revision,branch,"vector-cn-source-motion-v1",
-        events,sink.rows,descriptors:descriptors);}
+        events,sink.rows,ParseProfile.Default,descriptors);}
 
     public void Emit(ReplayEvent ev)
     { if(captureAssetProof&&ev is NetGuidExported ng)
@@ -66,7 +66,7 @@ internal sealed class SourceMotionWindow : IReplayEventSink
         return;}
       int ms=SelectedPrefixReader.Milliseconds(ev.TimeSeconds);
       if(!readWindows!.Any(w=>w.StartMs<=ms&&ms<w.EndMs))return;
-      motion??=new(motionBindings!,Add,"stop",pruneObjects:true);
+      motion??=new(motionBindings!,Add,"stop");
       if(motion.Handle(ev,ms))return;
 
       if(captureReclaim&&ev is ExportGroupReceived{IsDeleted:false,Payload:ReclaimUserDescriptor payload}export)
@@ -188,7 +188,7 @@ internal sealed class SourceMotionWindow : IReplayEventSink
 
     void CaptureStopLiterals(Replay.Models.Events.RpcReceived rpc,int ms,EffectManagerStopContinuousParameters stop,string path,int index)
     {
-        foreach((string name,bool value)in DecodedSourceFields.Flags(stop))
+        foreach((string name,bool value)in DecodedSourceFields.Flags(stop,[]))
             Add(new("effectStopFlag",ms,rpc.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,path,
               ObjectNetGuid:rpc.ObjectNetGuid,EffectId:stop.EffectId,SourceId:stop.SourceId,PropertyPath:name,
               ValuePresent:value,Decoded:rpc.WasDecoded,PayloadBits:rpc.PayloadBits,ParsedBits:rpc.ParsedBits,
@@ -196,7 +196,7 @@ internal sealed class SourceMotionWindow : IReplayEventSink
         if(stop.HasDecoded("StopEffectType")&&stop.StopEffectType is{} effectType)
             Add(new("effectStopInteger",ms,rpc.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,path,
               ObjectNetGuid:rpc.ObjectNetGuid,EffectId:stop.EffectId,PropertyPath:"StopEffectType",
-              IntegerValue:effectType,SourceId:stop.SourceId,Decoded:rpc.WasDecoded,PayloadBits:rpc.PayloadBits,
+              LiteralDouble:effectType,SourceId:stop.SourceId,Decoded:rpc.WasDecoded,PayloadBits:rpc.PayloadBits,
               ParsedBits:rpc.ParsedBits,Restriction:index));
         if(stop.HasDecoded("StopMovementTime")&&stop.StopMovementTime is{} movement&&float.IsFinite(movement))
             Add(new("effectStopFloat",ms,rpc.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,path,

@@ -7,7 +7,6 @@ using Replay.Valorant.Descriptors.Agents;
 using Replay.Valorant.Events;
 using Replay.Valorant.Flashes.Descriptors;
 
-namespace Vector.CnReplay;
 
 // Bounded CN-only Pull/Displacement evidence rows.
 internal sealed class DisplacementWindow : IReplayEventSink
@@ -74,7 +73,7 @@ internal sealed class DisplacementWindow : IReplayEventSink
                 && rpc.FunctionExportPath == rpc_actor.Class + ":" + rpc.FunctionName && rpc.FunctionName is
                     "MulticastStopProjectile" or "DetachProjectileForRedirect" or "MulticastStartPostRedirectCosmeticTrail": Add(new("rpc",
                         ms, ev.PacketId, rpc.ActorNetGuid, rpc.ChannelIndex, rpc_actor.Class, null, rpc.FunctionName,
-                        FunctionHandle: rpc.FunctionHandle, WasDecoded: rpc.WasDecoded, RemainingBits: rpc.PayloadBits,
+                        Handle: rpc.FunctionHandle, Decoded: rpc.WasDecoded, PayloadBits: rpc.PayloadBits,
                         ParsedBits: rpc.ParsedBits)); return;
             case RpcReceived rpc when rpc.Payload is EffectManagerPlayOneShotParameters one:
                 Effect(rpc, ms, one.EffectContainerPath, one.EffectContainer?.NetGuid, one.WaitOnReplicationActor?.NetGuid);
@@ -87,6 +86,6 @@ internal sealed class DisplacementWindow : IReplayEventSink
     {
         if (path is null || !path.Contains("FXC_Paprika_E_", System.StringComparison.Ordinal) || asset is not > 0) return;
         Add(new("effect", ms, rpc.PacketId, rpc.ActorNetGuid, rpc.ChannelIndex, path, null, rpc.FunctionName,
-            ObjectNetGuid: rpc.ObjectNetGuid, OtherNetGuid: asset, SecondaryNetGuid: waitActor, WasDecoded: rpc.WasDecoded));
+            ObjectNetGuid: rpc.ObjectNetGuid, AttachComponent: asset, CausingActor: waitActor, Decoded: rpc.WasDecoded));
     }
 }

@@ -25,15 +25,15 @@ internal sealed class GroundVolumeCapture
     ];
     internal static readonly SourceMotionBinding[] ExtendedProfiles =
     [
-        new("/Game/Characters/Thorne/S0/Ability_4/Projectile_Thorne_4_SlowFIeld_Production.Projectile_Thorne_4_SlowFIeld_Production_C", "flight", Role: 3),
+        new("/Game/Characters/Thorne/S0/Ability_4/Projectile_Thorne_4_SlowFIeld_Production.Projectile_Thorne_4_SlowFIeld_Production_C", "flight", FxSpawnFunctionNameIndex: 3),
         new("/Game/Characters/Thorne/S0/Ability_E/GameObject_Thorne_E_Wall_Fortifying.GameObject_Thorne_E_Wall_Fortifying_C", "anchored"),
         new("/Game/Characters/Thorne/S0/Ability_E/GameObject_Thorne_E_Wall_Segment_Fortifying.GameObject_Thorne_E_Wall_Segment_Fortifying_C", "anchored", null, null, null, ["IsAlive"])
     ];
     private readonly SourceMotionCapture motion;
     private readonly bool extensionOnly;
-    private readonly List<(string stream, object row)> rows = [];
+    private readonly List<(string Stream, object Observation)> rows = [];
     private int pointCount;
-    internal IReadOnlyList<(string stream, object row)> Observations => rows;
+    internal IReadOnlyList<(string Stream, object Observation)> Observations => rows;
     internal GroundVolumeCapture(bool extensionOnly = false)
     {
         this.extensionOnly = extensionOnly;

@@ -172,6 +172,7 @@ static class CnHushProjectile
     private const string Base = "/Game/Characters/Paprika/S0/Ability_Q/Projectile_Paprika_Q_RedirectFlash";
     public const string Normal = Base + ".Projectile_Paprika_Q_RedirectFlash_C";
     public const string Prepared = Base + "_Underhand.Projectile_Paprika_Q_RedirectFlash_Underhand_C";
+    public const ExportCategory DependencyCategories = ExportCategory.Actors | ExportCategory.Metadata | ExportCategory.Rpcs | ExportCategory.Ownership | ExportCategory.Movement;
 
     public static string? Class(string name) => name switch
     {

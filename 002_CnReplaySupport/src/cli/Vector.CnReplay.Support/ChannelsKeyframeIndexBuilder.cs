@@ -1,3 +1,2 @@
-namespace Vector.CnReplay.Support;
 
 internal sealed record ReadWindow(int Round, int StartMs, int EndMs);

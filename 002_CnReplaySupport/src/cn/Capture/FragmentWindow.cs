@@ -42,21 +42,21 @@ internal sealed class FragmentWindow : IReplayEventSink
         if (ev is ExportGroupReceived e && !e.IsDeleted && e.Payload is EffectManagerComponentDescriptor c && actors.ContainsKey(e.ActorNetGuid) && c.HasDecoded(nameof(c.ServerActiveEffects)) && c.ServerActiveEffects is { } effects)
         {
             if (effects.Length > 64) throw new InvalidDataException("Fragment active-effect array exceeds budget.");
-            Add(new("effectArray", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, Count: effects.Length, WasDecoded: e.WasDecoded, PayloadBits: e.PayloadBits, ParsedBits: e.ParsedBits));
+            Add(new("effectArray", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, ElementCount: effects.Length, Decoded: e.WasDecoded, PayloadBits: e.PayloadBits, ParsedBits: e.ParsedBits));
             for (var i = 0; i < effects.Length; i++)
             {
                 var info = effects[i]; if (info is null) continue;
                 var decoded = new[] { nameof(info.EffectId), nameof(info.SourceId), nameof(info.EffectType), nameof(info.Translation), nameof(info.Scale3D), nameof(info.StartTimeStamp), nameof(info.ActiveFloatValues), nameof(info.ActiveObjectValues) }.Where(info.HasDecoded).ToArray();
-                Add(new("effectState", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, EffectId: info.EffectId, SourceId: info.SourceId, Handle: info.EffectType?.NetGuid, Pointer: info.EffectType?.Path, Index: i, DecodedFields: decoded, StartTimeStamp: info.StartTimeStamp));
-                foreach (var v in info.FloatValues) if (v.Name?.TagName is { } n && v.Value is { } f) Add(new("effectFloat", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, EffectId: info.EffectId, SourceId: info.SourceId, Index: i, Pointer: n, FloatValue: f));
-                foreach (var v in info.ObjectValues) if (v.Name?.TagName is { } n && v.Value is { } o) Add(new("effectObject", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, EffectId: info.EffectId, SourceId: info.SourceId, Index: i, Pointer: n, Handle: o.NetGuid));
+                Add(new("effectState", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, EffectId: info.EffectId, SourceId: info.SourceId, AttachComponent: info.EffectType?.NetGuid, PropertyPath: info.EffectType?.Path, ArrayIndex: i, DecodedFields: decoded, EffectStartTimestamp: info.StartTimeStamp));
+                foreach (var v in info.FloatValues) if (v.Name?.TagName is { } n && v.Value is { } f) Add(new("effectFloat", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, EffectId: info.EffectId, SourceId: info.SourceId, ArrayIndex: i, PropertyPath: n, FloatValue: f));
+                foreach (var v in info.ObjectValues) if (v.Name?.TagName is { } n && v.Value is { } o) Add(new("effectObject", ms, ev.PacketId, e.ActorNetGuid, e.ChannelIndex, Projectile, ObjectNetGuid: e.ObjectNetGuid, EffectId: info.EffectId, SourceId: info.SourceId, ArrayIndex: i, PropertyPath: n, AttachComponent: o.NetGuid));
             }
         }
         if (ev is RpcReceived r && actors.ContainsKey(r.ActorNetGuid))
         {
             if (r.Payload is EffectManagerStopContinuousParameters stop)
-                Add(new("effectEnd", ms, ev.PacketId, r.ActorNetGuid, r.ChannelIndex, Projectile, Function: r.FunctionName, ObjectNetGuid: r.ObjectNetGuid, FunctionHandle: r.FunctionHandle, WasDecoded: r.WasDecoded, PayloadBits: r.PayloadBits, ParsedBits: r.ParsedBits, EffectId: stop.HasDecoded(nameof(stop.EffectId)) ? stop.EffectId : null, SourceId: stop.HasDecoded(nameof(stop.SourceId)) ? stop.SourceId : null));
-            Add(new("effectRpc", ms, ev.PacketId, r.ActorNetGuid, r.ChannelIndex, Projectile, Function: r.FunctionName, ObjectNetGuid: r.ObjectNetGuid, FunctionHandle: r.FunctionHandle, WasDecoded: r.WasDecoded, PayloadBits: r.PayloadBits, ParsedBits: r.ParsedBits));
+                Add(new("effectEnd", ms, ev.PacketId, r.ActorNetGuid, r.ChannelIndex, Projectile, Function: r.FunctionName, ObjectNetGuid: r.ObjectNetGuid, Handle: r.FunctionHandle, Decoded: r.WasDecoded, PayloadBits: r.PayloadBits, ParsedBits: r.ParsedBits, EffectId: stop.HasDecoded(nameof(stop.EffectId)) ? stop.EffectId : null, SourceId: stop.HasDecoded(nameof(stop.SourceId)) ? stop.SourceId : null));
+            Add(new("effectRpc", ms, ev.PacketId, r.ActorNetGuid, r.ChannelIndex, Projectile, Function: r.FunctionName, ObjectNetGuid: r.ObjectNetGuid, Handle: r.FunctionHandle, Decoded: r.WasDecoded, PayloadBits: r.PayloadBits, ParsedBits: r.ParsedBits));
         }
     }
 }

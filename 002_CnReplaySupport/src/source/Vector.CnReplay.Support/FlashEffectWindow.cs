@@ -35,10 +35,10 @@ sealed class FlashEffectWindow(ReadWindow[] windows) : IReplayEventSink
         if (!Assets.Contains(asset) || (onlyAsset != null && asset != onlyAsset)) return;
         var vectors = data.FunctionVectorValues ?? [];
         if (vectors.Length > 32 || rows.Count + 1 + vectors.Length > 8192) throw new InvalidDataException("Selected flash vectors exceeded budget.");
-        rows.Add(new("receiverEffect", ms, ev.PacketId, receipt.ActorNetGuid, receipt.ChannelIndex, path, ObjectNetGuid: container.NetGuid, SourceObjectNetGuid: receipt.ObjectNetGuid, EffectId: effectId, WasDecoded: receipt.WasDecoded));
+        rows.Add(new("receiverEffect", ms, ev.PacketId, receipt.ActorNetGuid, receipt.ChannelIndex, path, AttachComponent: container.NetGuid, ObjectNetGuid: receipt.ObjectNetGuid, EffectId: effectId, Decoded: receipt.WasDecoded));
         foreach (var value in vectors)
             if (value is { Name: { } tag, Value: { } v } && double.IsFinite(v.X) && double.IsFinite(v.Y) && double.IsFinite(v.Z))
-                rows.Add(new("receiverVector", ms, ev.PacketId, receipt.ActorNetGuid, receipt.ChannelIndex, path, [v.X, v.Y, v.Z], ObjectNetGuid: container.NetGuid, SourceObjectNetGuid: receipt.ObjectNetGuid, EffectId: effectId,
-                    VariableName: tag.TagName, VariableIndex: checked((int)tag.TagIndex), WasDecoded: receipt.WasDecoded));
+                rows.Add(new("receiverVector", ms, ev.PacketId, receipt.ActorNetGuid, receipt.ChannelIndex, path, [v.X, v.Y, v.Z], AttachComponent: container.NetGuid, ObjectNetGuid: receipt.ObjectNetGuid, EffectId: effectId,
+                    PropertyPath: tag.TagName, ArrayIndex: checked((int)tag.TagIndex), Decoded: receipt.WasDecoded));
     }
 }

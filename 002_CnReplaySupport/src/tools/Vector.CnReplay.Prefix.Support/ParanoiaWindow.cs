@@ -19,7 +19,7 @@ internal sealed class ParanoiaWindow : IReplayEventSink
     public static int Read(Stream input, ReadWindow[] windows, string sample, string revision, string branch)
     {
         var owner = new ParanoiaWindow();
-        return SelectedPrefixReader.Read(input, windows, sample, revision, branch, "vector-cn-paranoia-prefix-v1", new ValorantEventEnricher(owner), owner.rows, parseProfile:ParseProfile.Default); }
+        return SelectedPrefixReader.Read(input, windows, sample, revision, branch, "vector-cn-paranoia-prefix-v1", new ValorantEventEnricher(owner), owner.rows, profile:ParseProfile.Default); }
     private void Add(Observation row) { if (rows.Count >= 4096) throw new InvalidDataException("Selected nearsight observations exceed budget."); rows.Add(row); }
     private static double[]? Point(Replay.Models.Unreal.FVector? value) => value is { X: var x, Y: var y, Z: var z } && double.IsFinite(x) && double.IsFinite(y) && double.IsFinite(z) ? [x, y, z] : null;
     public void Emit(ReplayEvent ev)
@@ -35,14 +35,14 @@ internal sealed class ParanoiaWindow : IReplayEventSink
                 break;
             case ExportGroupReceived { IsDeleted: false, IsActor: true, Payload: INearsightProjectilePayload payload } export when export.ExportGroupPath == Path && payload.HasDecoded(nameof(INearsightProjectilePayload.Owner)) && payload.Owner is { NetGuid: > 0 } owner: Add(new Observation("owner", t, ev.PacketId, export.ActorNetGuid, export.ChannelIndex, Path, null, null, owner.NetGuid)); break;
             case ValorantNearsightActivated a when a.NearsightKind == kind: Add(new Observation("activation", t, ev.PacketId, a.NearsightActorNetGuid, null, Path, Point(a.Location), a.Evidence.ToString(), a.SourceActorNetGuid)); break;
-            case ValorantNearsightPlayerHit h when h.NearsightKind == kind: Add(new Observation("hit", t, ev.PacketId, h.TargetCharacterNetGuid, null, Path, null, h.Correlation.ToString(), h.NearsightActorNetGuid, effectId:h.EffectId, effectContextNetGuid:h.EffectContextNetGuid, durationSource:h.DurationSource.ToString(), configuredDurationSeconds:h.ConfiguredDurationSeconds, durationUntilRemoved:h.DurationUntilRemoved)); break;
-            case ValorantNearsightPlayerEffectEnded e when e.NearsightKind == kind: Add(new Observation("ended", t, ev.PacketId, e.TargetCharacterNetGuid, null, Path, null, null, e.NearsightActorNetGuid, effectId:e.EffectId, appliedMilliseconds: SelectedPrefixReader.Milliseconds(e.AppliedTimeSeconds))); break;
+            case ValorantNearsightPlayerHit h when h.NearsightKind == kind: Add(new Observation("hit", t, ev.PacketId, h.TargetCharacterNetGuid, null, Path, null, h.Correlation.ToString(), h.NearsightActorNetGuid, EffectId:h.EffectId, CausingActor:h.EffectContextNetGuid, Detail:h.DurationSource.ToString(), ConfiguredSeconds:h.ConfiguredDurationSeconds, UntilRemoved:h.DurationUntilRemoved)); break;
+            case ValorantNearsightPlayerEffectEnded e when e.NearsightKind == kind: Add(new Observation("ended", t, ev.PacketId, e.TargetCharacterNetGuid, null, Path, null, null, e.NearsightActorNetGuid, EffectId:e.EffectId, AppliedMs: SelectedPrefixReader.Milliseconds(e.AppliedTimeSeconds))); break;
             case RpcReceived { Payload: Replay.Valorant.Flashes.Descriptors.EffectManagerPlayContinuousParameters {} play } rpc when kind == ValorantNearsightKind.SkyeV && (play.EffectContainerPath?.EndsWith("FXC_Wraith_Q_NearsightMissile_Nearsight_C", StringComparison.Ordinal) ?? false) && play.EffectContainer is { NetGuid:>0 } effect && play.EffectId is { } id:
             {
                 var context = play.ObjectValues.FirstOrDefault(v => v.Name?.TagName == "FXC.EffectContext")?.Value?.NetGuid;
                 var duration = play.FloatValues.FirstOrDefault(v => v.Name?.TagName == "FXC.Buff.Duration")?.Value;
                 active.Add((rpc.ActorNetGuid, rpc.ObjectNetGuid, id, play.SourceId));
-                Add(new("targetStart", t, ev.PacketId, rpc.ActorNetGuid, rpc.ChannelIndex, play.EffectContainerPath, null, play.AttachSocket, effect.NetGuid, rpc.PayloadBits, rpc.ParsedBits, rpc.WasDecoded, rpc.ObjectNetGuid, id, effectContextNetGuid:context, configuredDurationSeconds:duration, sourceId:play.SourceId));
+                Add(new("targetStart", t, ev.PacketId, rpc.ActorNetGuid, rpc.ChannelIndex, play.EffectContainerPath, null, play.AttachSocket, effect.NetGuid, rpc.PayloadBits, rpc.ParsedBits, rpc.WasDecoded, rpc.ObjectNetGuid, id, CausingActor:context, ConfiguredSeconds:duration, SourceId:play.SourceId));
                 break;
             }
             case RpcReceived r:
@@ -50,7 +50,7 @@ internal sealed class ParanoiaWindow : IReplayEventSink
                 {
                     var key = (r.ActorNetGuid, r.ObjectNetGuid, stopId, stop.SourceId);
                     if (active.Remove(key))
-                        Add(new("targetEnd", t, ev.PacketId, r.ActorNetGuid, r.ChannelIndex, Path, null, null, null, r.PayloadBits, r.ParsedBits, r.WasDecoded, r.ObjectNetGuid, stopId, sourceId:stop.SourceId));
+                        Add(new("targetEnd", t, ev.PacketId, r.ActorNetGuid, r.ChannelIndex, Path, null, null, null, r.PayloadBits, r.ParsedBits, r.WasDecoded, r.ObjectNetGuid, stopId, SourceId:stop.SourceId));
                 }
                 break;
         }

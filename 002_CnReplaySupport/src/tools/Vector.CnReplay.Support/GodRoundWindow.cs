@@ -40,7 +40,7 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
     });
     ReadWindow[] vl = windows;
     string vm = mode;
-    readonly int[] _starts = Enumerable.ToArray(Enumerable.Select(vl, w => w.StartMs));
+    readonly int[] _starts = Enumerable.ToArray(Enumerable.Select(windows, w => w.StartMs));
     readonly HashSet<(uint, uint, uint, uint, ulong)> _nativeBlinds = [];
     ValorantActorOwnerObserved? _owner;
     readonly HashSet<(uint, uint, ulong, string)> _targetEffects = new();
@@ -88,22 +88,22 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                     if (path is null || !Paths.Contains(path)) path = sp.ArchetypePath;
                     if (path is null || !Paths.Contains(path)) break;
                     _actors[sp.ActorNetGuid] = (sp.ChannelIndex, path);
-                    if (selected) Add(new(kind: "spawn", baseMs: ms, packetId: ev.PacketId,
-                        actorNetGuid: sp.ActorNetGuid, channelIndex: sp.ChannelIndex, path: path,
-                        location: Point(sp.Location)));
+                    if (selected) Add(new(Kind: "spawn", TimeMs: ms, Packet: ev.PacketId,
+                        Actor: sp.ActorNetGuid, Channel: sp.ChannelIndex, ClassPath: path,
+                        Vector: Point(sp.Location)));
                     break;
                 }
             case ActorClosed close when _actors.TryGetValue(close.ActorNetGuid, out var actor) &&
                 actor.Channel == close.ChannelIndex: {
-                    if (selected) Add(new(kind: "close", baseMs: ms, packetId: ev.PacketId,
-                        actorNetGuid: close.ActorNetGuid, channelIndex: close.ChannelIndex, path: actor.Path));
+                    if (selected) Add(new(Kind: "close", TimeMs: ms, Packet: ev.PacketId,
+                        Actor: close.ActorNetGuid, Channel: close.ChannelIndex, ClassPath: actor.Path));
                     _actors.Remove(close.ActorNetGuid);
                     break;
                 }
             case RpcReceived rpc when selected && rpc.FunctionName == "MulticastStopProjectile" &&
                 rpc.FunctionExportPath == ShockProjectile + ":MulticastStopProjectile":
                 Add(new("stopRpc", ms, ev.PacketId, rpc.ActorNetGuid, rpc.ChannelIndex, ShockProjectile,
-                    payloadBits: rpc.PayloadBits, parsedBits: rpc.ParsedBits, wasDecoded: rpc.WasDecoded));
+                    PayloadBits: rpc.PayloadBits, ParsedBits: rpc.ParsedBits, Decoded: rpc.WasDecoded));
                 break;
             case ExportGroupReceived ex when selected && ex.IsActor && !ex.IsDeleted &&
                 ex.ExportGroupPath is { } exportPath && Paths.Contains(exportPath):
@@ -111,7 +111,7 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                     if (field.Value.Kind == DecodedFieldValueKind.ObjectReference &&
                         field.Name is "Owner" or "Instigator" or "CreatedByCharacter" or "Target")
                         Add(new("reference", ms, ev.PacketId, ex.ActorNetGuid, ex.ChannelIndex, exportPath,
-                            fieldName: field.Name, referenceNetGuid: field.Value.ObjectReferenceValue.NetGuid));
+                            Function: field.Name, AttachComponent: field.Value.ObjectReferenceValue.NetGuid));
                     else if (field.Value.Kind == DecodedFieldValueKind.RepMovement &&
                         Point(field.Value.RepMovementValue.Location) is { } movement)
                         Add(new("movement", ms, ev.PacketId, ex.ActorNetGuid, ex.ChannelIndex,
@@ -146,7 +146,7 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                     ("Owner", owner.References.Owner)
                 }) if (item.Guid is > 0)
                     Add(new("projectileOwner", ms, ev.PacketId, owner.ActorNetGuid, projectile.Channel,
-                        projectile.Path, fieldName: item.Name, referenceNetGuid: item.Guid));
+                        projectile.Path, Function: item.Name, AttachComponent: item.Guid));
                 break;
             case RpcReceived call when _actors.TryGetValue(call.ActorNetGuid, out var projectile) &&
                 call.ChannelIndex == projectile.Channel &&
@@ -154,14 +154,14 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                 if (call.FunctionName == "MulticastStopProjectile") {
                     Add(new("explosionCandidate", ms, ev.PacketId, call.ActorNetGuid, call.ChannelIndex, HushKinds[projectile.Path],
                         null, call.FunctionName, null, call.PayloadBits, call.ParsedBits, call.WasDecoded,
-                        null, null, null, null, null, "StopProjectileRpc", functionHandle: call.FunctionHandle));
+                        null, null, null, null, null, "StopProjectileRpc", Handle: call.FunctionHandle));
                     break;
                 }
                 if (vm == "hush-redirect" &&
                     call.FunctionName is "DetachProjectileForRedirect" or "MulticastStartPostRedirectCosmeticTrail" or "MulticastUnhideFromHolster")
                     Add(new("redirectRpc", ms, ev.PacketId, call.ActorNetGuid, call.ChannelIndex,
-                        projectile.Path, fieldName: call.FunctionName, payloadBits: call.PayloadBits, parsedBits: call.ParsedBits,
-                        wasDecoded: call.WasDecoded, functionHandle: call.FunctionHandle));
+                        projectile.Path, Function: call.FunctionName, PayloadBits: call.PayloadBits, ParsedBits: call.ParsedBits,
+                        Decoded: call.WasDecoded, Handle: call.FunctionHandle));
                 break;
             case ExportGroupReceived export when export.IsActor && !export.IsDeleted &&
                 export.Payload is AbilityActorDescriptor ability:
@@ -196,7 +196,7 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
         switch (ev) {
             case ValorantFlashCast cast when IsSelectedFlash(cast.FlashKind):
                 Add(new("projectile", ms, ev.PacketId, cast.FlashActorNetGuid, null, cast.FlashKind.ToString(),
-                    location: Point(cast.Location), referenceNetGuid: cast.CasterCharacterNetGuid));
+                    Vector: Point(cast.Location), AttachComponent: cast.CasterCharacterNetGuid));
                 break;
             case ValorantFlashPlayerHit blind when IsSelectedFlash(blind.FlashKind):
                 Add(new("blindEntry", ms, ev.PacketId, blind.TargetCharacterNetGuid, null,
@@ -215,8 +215,8 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                 (effectPath.EndsWith("FXC_Phoenix_E_ThrowRight_Production_C", StringComparison.Ordinal) ||
                     effectPath.EndsWith("FXC_Phoenix_E_ThrowLeft_Production_C", StringComparison.Ordinal)):
                 Add(new("throwEffect", ms, ev.PacketId, call.ActorNetGuid, call.ChannelIndex,
-                    effectPath, fieldName: call.FunctionName, referenceNetGuid: container.NetGuid,
-                    wasDecoded: call.WasDecoded, objectNetGuid: call.ObjectNetGuid));
+                    effectPath, Function: call.FunctionName, AttachComponent: container.NetGuid,
+                    Decoded: call.WasDecoded, ObjectNetGuid: call.ObjectNetGuid));
                 break;
         }
     }
@@ -231,24 +231,24 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                     !ReconPaths.Contains(ex.ExportGroupPath)) return;
                 foreach (var reference in new (string Name, uint? Guid)[] { ("Owner", observed.References.Owner), ("Instigator", observed.References.Instigator), ("CreatedByCharacter", observed.References.Creator) })
                     if (reference.Guid.HasValue) Add(new("ownerObserved", ms, ev.PacketId, observed.ActorNetGuid, ex.ChannelIndex,
-                        ex.ExportGroupPath, fieldName: reference.Name, referenceNetGuid: reference.Guid));
+                        ex.ExportGroupPath, Function: reference.Name, AttachComponent: reference.Guid));
                 break;
             case ValorantRoundPhaseChanged round:
-                Add(new("roundPhase", ms, ev.PacketId, round.ActorNetGuid, null, "", fieldName: round.Phase.ToString()));
+                Add(new("roundPhase", ms, ev.PacketId, round.ActorNetGuid, null, "", Function: round.Phase.ToString()));
                 break;
             case RpcReceived call when call.Payload is EffectManagerPlayContinuousParameters play &&
               play.EffectId is { } effectId && play.EffectContainer is { NetGuid: > 0 } container && IsReconTargetName(play.EffectContainerPath!):
                 _targetEffects.Add((call.ActorNetGuid, call.ObjectNetGuid, effectId, play.SourceId));
                 Add(new("targetEffect", ms, ev.PacketId, call.ActorNetGuid, call.ChannelIndex,
-                    play.EffectContainerPath!, fieldName: call.FunctionName, referenceNetGuid: container.NetGuid,
-                    payloadBits: call.PayloadBits, parsedBits: call.ParsedBits, wasDecoded: call.WasDecoded,
-                    objectNetGuid: call.ObjectNetGuid, effectId: effectId));
+                    play.EffectContainerPath!, Function: call.FunctionName, AttachComponent: container.NetGuid,
+                    PayloadBits: call.PayloadBits, ParsedBits: call.ParsedBits, Decoded: call.WasDecoded,
+                    ObjectNetGuid: call.ObjectNetGuid, EffectId: effectId));
                 break;
             case RpcReceived call when call.Payload is EffectManagerStopContinuousParameters stop &&
               stop.EffectId is { } stoppedId && _targetEffects.Remove((call.ActorNetGuid, call.ObjectNetGuid, stoppedId, stop.SourceId)):
                 Add(new("targetEffectEnd", ms, ev.PacketId, call.ActorNetGuid, call.ChannelIndex,
-                    EffectComponent, fieldName: call.FunctionName, objectNetGuid: call.ObjectNetGuid, effectId: stoppedId,
-                    wasDecoded: call.WasDecoded));
+                    EffectComponent, Function: call.FunctionName, ObjectNetGuid: call.ObjectNetGuid, EffectId: stoppedId,
+                    Decoded: call.WasDecoded));
                 break;
         }
     }

@@ -50,24 +50,24 @@ internal sealed class KnifeWindow : IReplayEventSink
         if(Motion.Handle(ev,ms))return;
         if(ev is RpcReceived r && objects.TryGetValue(r.ActorNetGuid,out var knife) && r.FunctionName is "MulticastStopProjectile"or"Expand Sphere"or"Trigger HUD Notification"){
             var targets=r.Payload is KnifeTargetsParameters q&&q.Targets is not null?q.Targets.Select((v,i)=>(V:v,I:i)).Where(x=>x.V.Character is {NetGuid:not 0}).ToDictionary(x=>$"target:{x.I}",x=>x.V.Character!.Value.NetGuid):null;
-            Add(new("knifeRpc",ms,ev.PacketId,r.ActorNetGuid,r.ChannelIndex,knife.Key,null,r.FunctionName,null,r.PayloadBits,r.ParsedBits,r.WasDecoded,null,null,null,null,null,null,null,r.FunctionHandle,null,null,null,r.Payload is KnifeTargetsParameters d&&d.HasDecoded(nameof(KnifeTargetsParameters.Targets)),QObjectValues:targets,Seq:r.Payload is KnifeExpandParameters e?e.Seconds:null));return;
+            Add(new("knifeRpc",ms,ev.PacketId,r.ActorNetGuid,r.ChannelIndex,knife.Key,null,r.FunctionName,null,r.PayloadBits,r.ParsedBits,r.WasDecoded,null,null,null,null,null,null,null,r.FunctionHandle,null,null,null,r.Payload is KnifeTargetsParameters d&&d.HasDecoded(nameof(KnifeTargetsParameters.Targets)),References:targets,ExpansionSeconds:r.Payload is KnifeExpandParameters e?e.Seconds:null));return;
         }
         if(ev is RpcReceived rpc && rpc.Payload is EffectManagerPlayContinuousParameters play && (play.EffectContainerPath?.EndsWith("FXC_Grenadier_Player_Suppressed_C",StringComparison.Ordinal)??false) && play.EffectId is {} effect)
         {
             active.Add((rpc.ActorNetGuid,rpc.ObjectNetGuid,effect,play.SourceId));
-            Add(new("suppressedStart",ms,ev.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,play.EffectContainerPath,null,null,play.EffectContainer?.NetGuid,null,null,rpc.WasDecoded,rpc.ObjectNetGuid,effect,null,null,null,null,null,null,play.FloatValues.FirstOrDefault(v=>v.Name?.TagName=="FXC.Buff.Duration")?.Value,FieldsSeen:play.SourceId));
-            foreach(var o in play.ObjectValues)if(o.Name?.TagName is {} tag&&o.Value is {} value)Add(new("effectObject",ms,ev.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,play.EffectContainerPath,QObject:rpc.ObjectNetGuid,QEffect:effect,EnumText:tag,QObj2:value.NetGuid,FieldsSeen:play.SourceId));
+            Add(new("suppressedStart",ms,ev.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,play.EffectContainerPath,null,null,play.EffectContainer?.NetGuid,null,null,rpc.WasDecoded,rpc.ObjectNetGuid,effect,null,null,null,null,null,null,play.FloatValues.FirstOrDefault(v=>v.Name?.TagName=="FXC.Buff.Duration")?.Value,SourceId:play.SourceId));
+            foreach(var o in play.ObjectValues)if(o.Name?.TagName is {} tag&&o.Value is {} value)Add(new("effectObject",ms,ev.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,play.EffectContainerPath,ObjectNetGuid:rpc.ObjectNetGuid,EffectId:effect,PropertyPath:tag,AttachComponent:value.NetGuid,SourceId:play.SourceId));
             return;
         }
         if(ev is RpcReceived st && st.Payload is EffectManagerStopContinuousParameters stop)
         {
-            if(stop.EffectId is {}stopEffect&&active.Remove((st.ActorNetGuid,st.ObjectNetGuid,stopEffect,stop.SourceId)))Add(new("suppressedEnd",ms,ev.PacketId,st.ActorNetGuid,st.ChannelIndex,"KayoSuppression",QObject:st.ObjectNetGuid,QEffect:stopEffect,Decoded:st.WasDecoded,FieldsSeen:stop.SourceId));
+            if(stop.EffectId is {}stopEffect&&active.Remove((st.ActorNetGuid,st.ObjectNetGuid,stopEffect,stop.SourceId)))Add(new("suppressedEnd",ms,ev.PacketId,st.ActorNetGuid,st.ChannelIndex,"KayoSuppression",ObjectNetGuid:st.ObjectNetGuid,EffectId:stopEffect,Decoded:st.WasDecoded,SourceId:stop.SourceId));
             return;
         }
         if(ev is not RpcReceived one || one.Payload is not EffectManagerPlayOneShotParameters play2)return;
         if(!(play2.EffectContainerPath?.Contains("FXC_Grenadier_E_",StringComparison.Ordinal)??false))return;
-        Add(new("oneShot",ms,ev.PacketId,one.ActorNetGuid,one.ChannelIndex,play2.EffectContainerPath,null,one.FunctionName,QObject:one.ObjectNetGuid,QObj2:play2.EffectContainer?.NetGuid,QOwner:play2.WaitOnReplicationActor?.NetGuid,Decoded:one.WasDecoded));
-        foreach(var o in play2.ObjectValues)if(o.Name?.TagName is {} tag&&o.Value is {} value)Add(new("effectObject",ms,ev.PacketId,one.ActorNetGuid,one.ChannelIndex,play2.EffectContainerPath,QObject:one.ObjectNetGuid,EnumText:tag,QObj2:value.NetGuid));
+        Add(new("oneShot",ms,ev.PacketId,one.ActorNetGuid,one.ChannelIndex,play2.EffectContainerPath,null,one.FunctionName,ObjectNetGuid:one.ObjectNetGuid,AttachComponent:play2.EffectContainer?.NetGuid,CausingActor:play2.WaitOnReplicationActor?.NetGuid,Decoded:one.WasDecoded));
+        foreach(var o in play2.ObjectValues)if(o.Name?.TagName is {} tag&&o.Value is {} value)Add(new("effectObject",ms,ev.PacketId,one.ActorNetGuid,one.ChannelIndex,play2.EffectContainerPath,ObjectNetGuid:one.ObjectNetGuid,PropertyPath:tag,AttachComponent:value.NetGuid));
         if(play2.EffectContainerPath=="FXC_Grenadier_E_KnifeExplosion_C")foreach(var f in play2.FloatValues)if(f.Name?.TagName is {} tag&&f.Value is {} value)Add(new("effectFloat",ms,ev.PacketId,one.ActorNetGuid,one.ChannelIndex,play2.EffectContainerPath,null,null,null,null,null,one.WasDecoded,one.ObjectNetGuid,null,null,null,null,null,tag,null,null,null,null,null,null,null,null,null,null,value));
     }
 }

@@ -2,7 +2,6 @@ using Replay.Models.Replication;
 using Replay.Models.Replication.Communications;
 using Replay.Valorant.Network.Pawns;
 
-namespace Vector.Valorant.Support.Interpreters;
 
 internal enum PawnAbilityKind
 {
