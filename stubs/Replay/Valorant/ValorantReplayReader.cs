@@ -27,7 +27,7 @@ public enum ValorantReplaySupportStatus
     UnsupportedBranch,
 }
 
-public sealed record ValorantReplayMetadata(ReplayVersion ReplayVersion, ValorantReplaySupportStatus FullParseSupportStatus, ReplayInfo ReplayInfo, string FriendlyName, uint LengthInMs);
+public sealed record ValorantReplayMetadata(ReplayVersion ReplayVersion, ValorantReplaySupportStatus FullParseSupportStatus, ReplayInfo ReplayInfo);
 
 public sealed record ValorantReplayReadResult(
     ValorantReplayMetadata Metadata,
@@ -72,11 +72,8 @@ public sealed class ValorantReplayReader(
     {
         archive.Seek(0);
         if (archive.Length < 4 || archive.ReadUInt32() != FileMagic) throw new InvalidDataException("Not a local-file replay.");
-        archive.ReadUInt32();
-        var lengthInMs = archive.ReadUInt32();
-        archive.ReadUInt32();
-        archive.ReadUInt32();
-        var friendlyName = archive.ReadFString();
+        archive.Seek(archive.Position + 16);
+        archive.ReadFString();
         archive.ReadUInt32();
         var chunks = new List<ReplayChunkInfo>();
         while (archive.Position < archive.Length)
@@ -92,10 +89,10 @@ public sealed class ValorantReplayReader(
         if (header < 0) throw new InvalidDataException("The replay has no header chunk.");
         archive.Seek(chunks[header].DataOffset);
         if (archive.ReadUInt32() != HeaderMagic) throw new InvalidDataException("Invalid replay header chunk.");
-        var networkVersion = archive.ReadUInt32();
-        var version = new ReplayVersion(archive.ReadFString(), networkVersion);
+        archive.ReadUInt32();
+        var version = new ReplayVersion(archive.ReadFString());
         var status = ValorantReplayVersions.IsSupported(version.Branch) ? ValorantReplaySupportStatus.Supported : ValorantReplaySupportStatus.UnsupportedBranch;
-        return new(version, status, new ReplayInfo(chunks, header), friendlyName, lengthInMs);
+        return new(version, status, new ReplayInfo(chunks, header));
     }
 
     public ValorantReplayReadResult Read(Stream stream)

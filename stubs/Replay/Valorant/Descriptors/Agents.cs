@@ -73,7 +73,6 @@ namespace Replay.Valorant.Descriptors.Agents
     /// <summary>An agent character (a "_PC_C" class).</summary>
     public sealed class GenericAgentDescriptor(string path) : ExportGroupDescriptor<GenericAgentDescriptor>
     {
-        public GenericAgentDescriptor() : this("/Script/ShooterGame.ShooterCharacter") { }
         public override string Path => path;
         public override ExportCategory Categories => ExportCategory.Behavior;
         public override ExportGroupKind Kind => ExportGroupKind.Actor;
@@ -143,13 +142,8 @@ namespace Replay.Valorant.Descriptors.Agents.Gumshoe
         public override ExportGroupKind Kind => ExportGroupKind.FunctionParameters;
 
         public NetObjectReference? PairedWire { get; set; }
-        public NetObjectReference? Enemy { get; set; }
 
-        protected override void Configure()
-        {
-            AddProperty(x => x.PairedWire).ObjectNetGuid();
-            AddProperty(x => x.Enemy).ObjectNetGuid();
-        }
+        protected override void Configure() => AddProperty(x => x.PairedWire).ObjectNetGuid();
     }
 }
 

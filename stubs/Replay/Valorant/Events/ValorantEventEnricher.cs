@@ -162,7 +162,7 @@ public sealed class ValorantEventEnricher(IReplayEventSink inner) : IReplayEvent
 
                 return;
             case ShotFiredParameters shot:
-                inner.Emit(new ValorantShotReceived(rpc.TimeSeconds, rpc.PacketId, new ValorantShot(rpc.ActorNetGuid, shot.FiringPlayerState, shot.Equippable)));
+                inner.Emit(new ValorantShotReceived(rpc.TimeSeconds, rpc.PacketId, new ValorantShot(shot.FiringPlayerState, shot.Equippable)));
                 return;
             case EffectManagerPlayContinuousParameters play:
                 Hit(rpc, play);

@@ -26,7 +26,7 @@ namespace Replay.Valorant.Events.Ownership
 
 namespace Replay.Valorant.Events.Combat
 {
-    public sealed record ValorantShot(uint CharacterNetGuid, NetObjectReference? FiringPlayerState, NetObjectReference? Equippable);
+    public sealed record ValorantShot(NetObjectReference? FiringPlayerState, NetObjectReference? Equippable);
 
     public sealed record ValorantShotReceived(float TimeSeconds, int PacketId, ValorantShot Shot) : ReplayEvent(TimeSeconds, PacketId);
 }
