@@ -72,9 +72,9 @@ public sealed class ValorantReplayReader(
     {
         archive.Seek(0);
         if (archive.Length < 4 || archive.ReadUInt32() != FileMagic) throw new InvalidDataException("Not a local-file replay.");
-        archive.Seek(archive.Position + 16);
-        archive.ReadFString();
-        archive.ReadUInt32();
+        archive.Seek(archive.Position + 16); // file version, length in ms, network version, changelist
+        archive.ReadFString(); // friendly name
+        archive.ReadUInt32(); // is live
         var chunks = new List<ReplayChunkInfo>();
         while (archive.Position < archive.Length)
         {
