@@ -138,4 +138,11 @@ public class SupportCaptureTests
         var run = Harness.Curvecap("--check-player-results");
         Assert.Equal((0, true), (run.Exit, run.Last.GetProperty("passed").GetBoolean()));
     }
+
+    [Fact]
+    public void TheDeepFieldSelfCheckPasses()
+    {
+        var run = Harness.Curvecap("--check-deep-fields");
+        Assert.Equal((0, true), (run.Exit, run.Last.GetProperty("passed").GetBoolean()));
+    }
 }

@@ -66,6 +66,7 @@ internal sealed class SupportCapture : IReplayEventSink
         try
         {
             if (args is ["--check-player-results"]) return PlayerResultCapture.CheckTypedContract();
+            if (args is ["--check-deep-fields"]) return DeepFieldCapture.Check();
             if (args.Length != 6 || args[1].Length != 64 || !args[1].All(char.IsAsciiHexDigitLower) || !long.TryParse(args[2], out var length) || length <= 0 || length > 256L * 1024 * 1024 || !int.TryParse(args[3], out var prefix) || prefix is < 0 or > 180_000 || args[5] is not ("skills-life" or "damage-life" or "blind-state" or "smoke-state" or "pawn-pulses" or "complete" or "ground-state" or "object-state" or "status-state" or "ground-extension" or "controlled-state" or "deployable-state" or "projectile-effect-ends" or "object-effect-paths" or "pawn-state" or "nearsight-state" or "eye-state" or "flash-source-state" or "effect-asset-hints" or "player-results")) throw new ArgumentException("Expected explicit file, SHA, byte count and reusable prefix.");
             var priorClasses = JsonSerializer.Deserialize<string[]>(args[4]) ?? [];
             if (priorClasses.Length > 32 || priorClasses.Any(p => !p.StartsWith("/Game/Characters/", StringComparison.Ordinal))) throw new ArgumentException("Invalid reused profile set.");
