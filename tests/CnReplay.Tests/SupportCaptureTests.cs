@@ -133,6 +133,24 @@ public class SupportCaptureTests
     }
 
     [Fact]
+    public void FieldsTheProfilesNameAreDecodedOnAbilityActorsTheCatalogDoesNotHold()
+    {
+        const string drone = "/Game/Characters/Hunter/S0/Ability_E/Drone/Pawn_Hunter_E_Drone.Pawn_Hunter_E_Drone_C";
+        const string alarmbot = "/Game/Characters/Killjoy/S0/Ability_Q/Pawn_Killjoy_Q_StealthAlarmbot.Pawn_Killjoy_Q_StealthAlarmbot_C";
+        const string missile = "/Game/Characters/Cashew/S0/Ability_E/AIPawn_Cashew_E_SeekingTargetMissile.AIPawn_Cashew_E_SeekingTargetMissile_C";
+        var sent = new (string Class, string Field, object Value)[] { (drone, "Controller", new { handle = 0, guid = 77 }), (alarmbot, "IsBurrowed", new { handle = 0, @bool = true }), (missile, "EndingStrikeLocation", new { handle = 0, vector = new[] { 100.5, -200, 30 } }) };
+        var recording = Harness.Write(new
+        {
+            exports = sent.Select(s => new { path = s.Class, fields = new[] { new { handle = 0, name = s.Field } } }),
+            frames = new[] { new { time = 1.0, events = sent.SelectMany((s, i) => new object[] { new { spawn = i + 1, actor = 10 + i, @class = s.Class }, new { export = i + 1, @object = 10 + i, @class = s.Class, fields = new[] { s.Value } } }) } },
+        });
+        var rows = Capture("skills-life", recording: recording).Rows.Where(row => row.TryGetProperty("row", out var r) && r.TryGetProperty("function", out _)).Select(row => row.GetProperty("row")).ToArray();
+        Assert.Equal(77u, rows.Single(r => r.GetProperty("kind").GetString() == "reference" && r.GetProperty("function").GetString() == "Controller").GetProperty("attachComponent").GetUInt32());
+        Assert.True(rows.Single(r => r.GetProperty("kind").GetString() == "flag" && r.GetProperty("function").GetString() == "IsBurrowed").GetProperty("valuePresent").GetBoolean());
+        Assert.Equal("[100.5,-200,30]", rows.Single(r => r.GetProperty("kind").GetString() == "position" && r.GetProperty("function").GetString() == "EndingStrikeLocation").GetProperty("vector").GetRawText());
+    }
+
+    [Fact]
     public void ThePlayerResultSelfCheckPasses()
     {
         var run = Harness.Curvecap("--check-player-results");

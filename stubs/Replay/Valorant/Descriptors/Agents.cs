@@ -25,14 +25,41 @@ namespace Replay.Valorant.Descriptors.Agents
         public NetObjectReference? Projectile { get; set; }
         public NetObjectReference? AttachParent { get; set; }
         public NetObjectReference? AttachComponent { get; set; }
+        public NetObjectReference? PlayerState { get; set; }
+        public NetObjectReference? Controller { get; set; }
+        public NetObjectReference? Target { get; set; }
+        public NetObjectReference? DeployedActor { get; set; }
+        public NetObjectReference? FlashTrap { get; set; }
+        public NetObjectReference? OwningPrimaryDataAsset { get; set; }
+        public NetObjectReference? WarningActor { get; set; }
+        public NetObjectReference? AssignedPlayspace { get; set; }
+        public NetObjectReference? CurrentUsableTarget { get; set; }
+        public NetObjectReference? MotherNode { get; set; }
+        public NetObjectReference? ActiveTether { get; set; }
+        public NetObjectReference? SeekingMissileActor { get; set; }
+        public NetObjectReference? SpawnedBlast { get; set; }
+        public NetObjectReference? SpawnedDeployable { get; set; }
         public FRepMovement? ReplicatedMovement { get; set; }
         public FVector? SelectedPoint { get; set; }
         public FVector? Position { get; set; }
         public FVector? RelativeScale3D { get; set; }
+        public FVector? CharacterLocation { get; set; }
+        public FVector? EndingStrikeLocation { get; set; }
+        public FVector? RewindEndPointLocation { get; set; }
         public bool? Hidden { get; set; }
         public bool? InPersistentData { get; set; }
         public bool? Deployed { get; set; }
+        public bool? HasSuccessfullyHit { get; set; }
+        public bool? IsAlive { get; set; }
+        public bool? IsBurrowed { get; set; }
+        public bool? IsDeployed { get; set; }
+        public bool? IsPlacedInWorld { get; set; }
+        public bool? IsRecording { get; set; }
+        public bool? IsRewinding { get; set; }
+        public bool? Possessed { get; set; }
+        public bool? WallActivated { get; set; }
         public int? CosmeticRandomSeed { get; set; }
+        public double? CurrentFuelLevel { get; set; }
 
         protected override void Configure()
         {
@@ -46,14 +73,41 @@ namespace Replay.Valorant.Descriptors.Agents
             if (Decodes("Projectile")) AddProperty(x => x.Projectile, references).ObjectNetGuid();
             if (Decodes("AttachParent")) AddProperty(x => x.AttachParent, references).ObjectNetGuid();
             if (Decodes("AttachComponent")) AddProperty(x => x.AttachComponent, references).ObjectNetGuid();
+            if (Decodes("PlayerState")) AddProperty(x => x.PlayerState, references).ObjectNetGuid();
+            if (Decodes("Controller")) AddProperty(x => x.Controller, references).ObjectNetGuid();
+            if (Decodes("Target")) AddProperty(x => x.Target, references).ObjectNetGuid();
+            if (Decodes("DeployedActor")) AddProperty(x => x.DeployedActor, references).ObjectNetGuid();
+            if (Decodes("FlashTrap")) AddProperty(x => x.FlashTrap, references).ObjectNetGuid();
+            if (Decodes("OwningPrimaryDataAsset")) AddProperty(x => x.OwningPrimaryDataAsset, references).ObjectNetGuid();
+            if (Decodes("WarningActor")) AddProperty(x => x.WarningActor, references).ObjectNetGuid();
+            if (Decodes("AssignedPlayspace")) AddProperty(x => x.AssignedPlayspace, references).ObjectNetGuid();
+            if (Decodes("Current Usable Target")) AddProperty("Current Usable Target", x => x.CurrentUsableTarget, references).ObjectNetGuid();
+            if (Decodes("Mother Node")) AddProperty("Mother Node", x => x.MotherNode, references).ObjectNetGuid();
+            if (Decodes("Active Tether")) AddProperty("Active Tether", x => x.ActiveTether, references).ObjectNetGuid();
+            if (Decodes("Seeking Missile Actor")) AddProperty("Seeking Missile Actor", x => x.SeekingMissileActor, references).ObjectNetGuid();
+            if (Decodes("Spawned Blast")) AddProperty("Spawned Blast", x => x.SpawnedBlast, references).ObjectNetGuid();
+            if (Decodes("Spawned Deployable")) AddProperty("Spawned Deployable", x => x.SpawnedDeployable, references).ObjectNetGuid();
             if (Decodes("ReplicatedMovement")) AddProperty(x => x.ReplicatedMovement, geometry).Decoder(PrimitiveDecoders.RepMovement(quantization));
             if (Decodes("Selected Point")) AddProperty("Selected Point", x => x.SelectedPoint, geometry).FVector();
             if (Decodes("Position")) AddProperty(x => x.Position, geometry).FVector();
             if (Decodes("RelativeScale3D")) AddProperty(x => x.RelativeScale3D, geometry).FVector();
+            if (Decodes("CharacterLocation")) AddProperty(x => x.CharacterLocation, geometry).FVector();
+            if (Decodes("EndingStrikeLocation")) AddProperty(x => x.EndingStrikeLocation, geometry).FVector();
+            if (Decodes("RewindEndPointLocation")) AddProperty(x => x.RewindEndPointLocation, geometry).FVector();
             if (Decodes("bHidden")) AddProperty("bHidden", x => x.Hidden, state).Bool();
             if (Decodes("bInPersistentData")) AddProperty("bInPersistentData", x => x.InPersistentData, state).Bool();
             if (Decodes("bDeployed")) AddProperty("bDeployed", x => x.Deployed, state).Bool();
+            if (Decodes("HasSuccessfullyHit")) AddProperty(x => x.HasSuccessfullyHit, state).Bool();
+            if (Decodes("IsAlive")) AddProperty(x => x.IsAlive, state).Bool();
+            if (Decodes("IsBurrowed")) AddProperty(x => x.IsBurrowed, state).Bool();
+            if (Decodes("IsDeployed")) AddProperty(x => x.IsDeployed, state).Bool();
+            if (Decodes("IsPlacedInWorld")) AddProperty(x => x.IsPlacedInWorld, state).Bool();
+            if (Decodes("IsRecording")) AddProperty(x => x.IsRecording, state).Bool();
+            if (Decodes("IsRewinding")) AddProperty(x => x.IsRewinding, state).Bool();
+            if (Decodes("Possessed")) AddProperty(x => x.Possessed, state).Bool();
+            if (Decodes("WallActivated")) AddProperty(x => x.WallActivated, state).Bool();
             if (Decodes("CosmeticRandomSeed")) AddProperty(x => x.CosmeticRandomSeed, state).Decoder(PrimitiveDecoders.Int);
+            if (Decodes("CurrentFuelLevel")) AddProperty(x => x.CurrentFuelLevel, state).Double();
         }
     }
 
