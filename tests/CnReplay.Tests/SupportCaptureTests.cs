@@ -145,9 +145,10 @@ public class SupportCaptureTests
             frames = new[] { new { time = 1.0, events = sent.SelectMany((s, i) => new object[] { new { spawn = i + 1, actor = 10 + i, @class = s.Class }, new { export = i + 1, @object = 10 + i, @class = s.Class, fields = new[] { s.Value } } }) } },
         });
         var rows = Capture("skills-life", recording: recording).Rows.Where(row => row.TryGetProperty("row", out var r) && r.TryGetProperty("function", out _)).Select(row => row.GetProperty("row")).ToArray();
-        Assert.Equal(77u, rows.Single(r => r.GetProperty("kind").GetString() == "reference" && r.GetProperty("function").GetString() == "Controller").GetProperty("attachComponent").GetUInt32());
-        Assert.True(rows.Single(r => r.GetProperty("kind").GetString() == "flag" && r.GetProperty("function").GetString() == "IsBurrowed").GetProperty("valuePresent").GetBoolean());
-        Assert.Equal("[100.5,-200,30]", rows.Single(r => r.GetProperty("kind").GetString() == "position" && r.GetProperty("function").GetString() == "EndingStrikeLocation").GetProperty("vector").GetRawText());
+        JsonElement Row(string kind, string function) => rows.Single(r => r.GetProperty("kind").GetString() == kind && r.GetProperty("function").GetString() == function);
+        Assert.Equal(77u, Row("reference", "Controller").GetProperty("attachComponent").GetUInt32());
+        Assert.True(Row("flag", "IsBurrowed").GetProperty("valuePresent").GetBoolean());
+        Assert.Equal("[100.5,-200,30]", Row("position", "EndingStrikeLocation").GetProperty("vector").GetRawText());
     }
 
     [Fact]
