@@ -152,6 +152,15 @@ public class SupportCaptureTests
     }
 
     [Fact]
+    public void AGunSpawnMatchesItsProfileByTheFullClassPath()
+    {
+        const string gun = "/Game/Characters/Deadeye/S0/Ability_X/Gun_Giantslayer/Gun_Deadeye_X_Giantslayer_Prototype_FireRatePrototype.Gun_Deadeye_X_Giantslayer_Prototype_FireRatePrototype_C";
+        var recording = Harness.Write(new { frames = new[] { new { time = 1.0, events = new object[] { new { spawn = 1, actor = 10, @class = gun } } } } });
+        var spawn = Assert.Single(Capture("skills-life", recording: recording).Rows, row => row.TryGetProperty("row", out var r) && r.GetProperty("kind").GetString() == "spawn");
+        Assert.Equal(gun, spawn.GetProperty("row").GetProperty("classPath").GetString());
+    }
+
+    [Fact]
     public void ThePlayerResultSelfCheckPasses()
     {
         var run = Harness.Curvecap("--check-player-results");

@@ -1,7 +1,7 @@
 using Replay.Models.Events;
 using Replay.Valorant.Flashes.Descriptors;
 
-/// <summary>Blind rows from the blind manager's active blinds: each blind once per component, whatever caused it.</summary>
+/// <summary>Blind rows from the blind manager's active blinds, whatever caused them: each (component, cause, blind, effect) once, keyed as the selected windows key their blind entries.</summary>
 internal sealed class BlindStateCapture(Action<object> emit)
 {
     private readonly HashSet<(uint Actor, uint Component, uint Cause, uint Blind, ulong Effect)> seen = [];

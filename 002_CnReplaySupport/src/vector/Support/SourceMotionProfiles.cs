@@ -735,7 +735,7 @@ internal static class SourceMotionProfiles
         "/Game/Characters/Deadeye/S0/Ability_X/Ability_Deadeye_X_Giantslayer_Prototype_DanPrototype.Ability_Deadeye_X_Giantslayer_Prototype_DanPrototype_C";
 
     public const string ChamberGiantslayerGun =
-        "/Game/Characters/Deadeye/S0/Ability_X/Gun_Giantslayer/Gun_Deadeye_X_Giantslayer_Prototype_FireRatePrototype_C";
+        "/Game/Characters/Deadeye/S0/Ability_X/Gun_Giantslayer/Gun_Deadeye_X_Giantslayer_Prototype_FireRatePrototype.Gun_Deadeye_X_Giantslayer_Prototype_FireRatePrototype_C";
 
     public static readonly SourceMotionBinding[] DeadeyeProfiles =
     [
