@@ -25,7 +25,7 @@ internal sealed class GroundVolumeCapture
     ];
     internal static readonly SourceMotionBinding[] ExtendedProfiles =
     [
-        new("/Game/Characters/Thorne/S0/Ability_4/Projectile_Thorne_4_SlowFIeld_Production.Projectile_Thorne_4_SlowFIeld_Production_C", "flight", FxSpawnFunctionNameIndex: 3),
+        new("/Game/Characters/Thorne/S0/Ability_4/Projectile_Thorne_4_SlowFIeld_Production.Projectile_Thorne_4_SlowFIeld_Production_C", "flight", StopHandle: 3),
         new("/Game/Characters/Thorne/S0/Ability_E/GameObject_Thorne_E_Wall_Fortifying.GameObject_Thorne_E_Wall_Fortifying_C", "anchored"),
         new("/Game/Characters/Thorne/S0/Ability_E/GameObject_Thorne_E_Wall_Segment_Fortifying.GameObject_Thorne_E_Wall_Segment_Fortifying_C", "anchored", null, null, null, ["IsAlive"])
     ];

@@ -156,14 +156,14 @@ sealed class SourceEffectAssetPaths
 /// <summary>Source-side contract where a selected actor or its declared support actor supplies the motion-control payload.</summary>
 /// <param name="Path">Actor or declared support-actor endpoint.</param>
 /// <param name="Kind">Output kind.</param>
-/// <param name="FxSpawnFunctionNameIndex">Source-local control timeline handle.</param>
-/// <param name="FxSpawnFunctions">Distinct direct effect object paths; never recovered from a concrete-class name.</param>
-/// <param name="CreatorPathFunctions">Native payload fields containing a selected effect object.</param>
-/// <param name="PersistentDataFunctions">Native payload bits that already select the reference function.</param>
-/// <param name="BeginWithFunctions">Whether a same-field path and its declared method prove the reference.</param>
-/// <param name="NameContains">Decoder-neutral direct path prefixes retained independent of a concrete class.</param>
-/// <param name="MulticastDataFunctions">Named native visual phases; not gameplay semantics.</param>
+/// <param name="StopHandle">Source-local control timeline handle.</param>
+/// <param name="EffectPaths">Distinct direct effect object paths; never recovered from a concrete-class name.</param>
+/// <param name="ReferenceFields">Native payload fields containing a selected effect object.</param>
+/// <param name="FlagFields">Native payload bits that already select the reference function.</param>
+/// <param name="EffectPathProof">Whether a same-field path and its declared method prove the reference.</param>
+/// <param name="EffectPrefixes">Decoder-neutral direct path prefixes retained independent of a concrete class.</param>
+/// <param name="PhaseFunctions">Named native visual phases; not gameplay semantics.</param>
 /// <param name="DoubleFields">Numeric options joined to a selected phase.</param>
-/// <param name="StopWithFunctions">Named native methods retaining one scalar or vector operand.</param>
-/// <param name="FallbackDataFunctions">Named vector options retained with the distinct effect path.</param>
-sealed record SourceMotionBinding(string Path, string Kind, uint? FxSpawnFunctionNameIndex = null, string[]? FxSpawnFunctions = null, string[]? CreatorPathFunctions = null, string[]? PersistentDataFunctions = null, bool BeginWithFunctions = false, string[]? NameContains = null, string[]? MulticastDataFunctions = null, string[]? DoubleFields = null, string[]? StopWithFunctions = null, string[]? FallbackDataFunctions = null);
+/// <param name="ParameterFunctions">Named native methods retaining one scalar or vector operand.</param>
+/// <param name="VectorFields">Named vector options retained with the distinct effect path.</param>
+sealed record SourceMotionBinding(string Path, string Kind, uint? StopHandle = null, string[]? EffectPaths = null, string[]? ReferenceFields = null, string[]? FlagFields = null, bool EffectPathProof = false, string[]? EffectPrefixes = null, string[]? PhaseFunctions = null, string[]? DoubleFields = null, string[]? ParameterFunctions = null, string[]? VectorFields = null);

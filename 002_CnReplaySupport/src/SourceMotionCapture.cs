@@ -23,7 +23,7 @@ internal sealed class SourceMotionCapture
         }
     }
     public static void ConfigureStops(Replay.Models.Descriptors.DescriptorCatalog catalog,IEnumerable<SourceMotionBinding> bindings){ var stop= Replay.Valorant.Descriptors.Agents.Stealth.StealthDescriptors.CreateClassNetCacheDescriptors().SelectMany(c=>c.FunctionFields).First(f=>f.Name=="MulticastStopProjectile").Decoder!;
- foreach(var b in bindings.Where(b=>b.FxSpawnFunctionNameIndex is not null)) catalog.Add(new Replay.Models.Descriptors.ClassNetCacheDescriptor(b.Path+"_ClassNetCache",new[]{new Replay.Models.Descriptors.RpcDescriptor{Name="MulticastStopProjectile",FunctionExportPath=b.Path+":MulticastStopProjectile",Handle=b.FxSpawnFunctionNameIndex,Categories=Replay.Models.Descriptors.ExportCategory.Parameters,Decoder=stop}},Replay.Models.Descriptors.FieldStreamGrammar.ClassNetCache));
+ foreach(var b in bindings.Where(b=>b.StopHandle is not null)) catalog.Add(new Replay.Models.Descriptors.ClassNetCacheDescriptor(b.Path+"_ClassNetCache",new[]{new Replay.Models.Descriptors.RpcDescriptor{Name="MulticastStopProjectile",FunctionExportPath=b.Path+":MulticastStopProjectile",Handle=b.StopHandle,Categories=Replay.Models.Descriptors.ExportCategory.Parameters,Decoder=stop}},Replay.Models.Descriptors.FieldStreamGrammar.ClassNetCache));
  if(bindings.Any(b=>b.Path=="/Game/Characters/AggroBot/S0/Ability_Q/Pawn_Aggrobot_SeekerNade.Pawn_Aggrobot_SeekerNade_C")) PawnAbilityWindow.ConfigureWingman(catalog);
  if(bindings.Any(b=>b.Path=="/Game/Characters/AggroBot/S0/Ability_E/Projectile_E_Aggrobot_DiscTurret_PowerWave.Projectile_E_Aggrobot_DiscTurret_PowerWave_C")) PawnAbilityWindow.ConfigureDizzy(catalog);
  }
@@ -47,8 +47,8 @@ internal sealed class SourceMotionCapture
   case Replay.Models.Events.ExportGroupReceived r when r.IsActor&&!r.IsDeleted&&r.Payload is Replay.Models.Descriptors.IDecodedPayload dp&&actors.TryGetValue(r.ActorNetGuid,out var ba):
    Reference(r,dp,ba.Path,ms);Motion(r,dp,ba.Path,ms);
    return true;
-  case Replay.Models.Events.RpcReceived v when actors.TryGetValue(v.ActorNetGuid,out var b)&&(aliases[b.Path].StopWithFunctions??Array.Empty<string>()).Contains(v.FunctionName,StringComparer.Ordinal)&&v.FunctionExportPath==b.Path+":"+v.FunctionName:
-   if((aliases[b.Path].MulticastDataFunctions??Array.Empty<string>()).Contains(v.FunctionName,StringComparer.Ordinal))
+  case Replay.Models.Events.RpcReceived v when actors.TryGetValue(v.ActorNetGuid,out var b)&&(aliases[b.Path].ParameterFunctions??Array.Empty<string>()).Contains(v.FunctionName,StringComparer.Ordinal)&&v.FunctionExportPath==b.Path+":"+v.FunctionName:
+   if((aliases[b.Path].PhaseFunctions??Array.Empty<string>()).Contains(v.FunctionName,StringComparer.Ordinal))
     Emit("phase",ms,v,v.ActorNetGuid,v.ChannelIndex,b.Path,name:v.FunctionName,payloadBits:v.PayloadBits,parsedBits:v.ParsedBits,decoded:v.WasDecoded,objectNetGuid:v.ObjectNetGuid,functionHandle:v.FunctionHandle);
    EmitParameters(v,ms,b.Path);
    return true;
@@ -59,7 +59,7 @@ internal sealed class SourceMotionCapture
   case Replay.Models.Events.RpcReceived sr when actors.TryGetValue(sr.ActorNetGuid,out var sa)&&sr.FunctionExportPath==sa.Path+":MulticastStopProjectile":
    Emit(stopKind,ms,sr,sr.ActorNetGuid,sr.ChannelIndex,sa.Path,name:sr.FunctionName,payloadBits:sr.PayloadBits,parsedBits:sr.ParsedBits,decoded:sr.WasDecoded,functionHandle:sr.FunctionHandle,flag:stopFlag);
    return true;
-  case Replay.Models.Events.RpcReceived pr when actors.TryGetValue(pr.ActorNetGuid,out var pa)&&(aliases[pa.Path].MulticastDataFunctions??Array.Empty<string>()).Contains(pr.FunctionName,StringComparer.Ordinal)&&pr.FunctionExportPath==pa.Path+":"+pr.FunctionName:
+  case Replay.Models.Events.RpcReceived pr when actors.TryGetValue(pr.ActorNetGuid,out var pa)&&(aliases[pa.Path].PhaseFunctions??Array.Empty<string>()).Contains(pr.FunctionName,StringComparer.Ordinal)&&pr.FunctionExportPath==pa.Path+":"+pr.FunctionName:
    Emit("phase",ms,pr,pr.ActorNetGuid,pr.ChannelIndex,pa.Path,name:pr.FunctionName,payloadBits:pr.PayloadBits,parsedBits:pr.ParsedBits,decoded:pr.WasDecoded,objectNetGuid:pr.ObjectNetGuid,functionHandle:pr.FunctionHandle);
    return true;
   case Replay.Models.Events.RpcReceived fr when fr.Payload is Replay.Valorant.Flashes.Descriptors.SkyeSetFlashDurationParameters fp&&actors.TryGetValue(fr.ActorNetGuid,out var fa)&&fa.Path=="/Game/Characters/Guide/S0/Ability_E/GameObject_Guide_E_HawkFlash_FlashSource.GameObject_Guide_E_HawkFlash_FlashSource_C"&&fp.HasDecoded("MaxFlashDuration")&&fp.MaxFlashDuration is {} d&&double.IsFinite(d):
@@ -79,21 +79,21 @@ internal sealed class SourceMotionCapture
     private void Reference(Replay.Models.Events.ExportGroupReceived g,Replay.Models.Descriptors.IDecodedPayload p,string path,int ms){
  var owners=Replay.Models.Descriptors.ActorOwnerReferences.Read(p);
  foreach(var (role,next) in new[]{("Owner",owners.Owner),("Instigator",owners.Instigator)})if(next>0)Emit("reference",ms,g,g.ActorNetGuid,g.ChannelIndex,path,name:role,reference:next);
- foreach(var (name,reference) in DecodedSourceFields.References(p,aliases[path].CreatorPathFunctions??Array.Empty<string>()))
+ foreach(var (name,reference) in DecodedSourceFields.References(p,aliases[path].ReferenceFields??Array.Empty<string>()))
   Emit("reference",ms,g,g.ActorNetGuid,g.ChannelIndex,path,name:name,reference:reference.NetGuid,paths:reference.Path is {} target?new Dictionary<string,string>{{name,target}}:null);
     }
     private void Motion(Replay.Models.Events.ExportGroupReceived g,Replay.Models.Descriptors.IDecodedPayload p,string path,int ms){
  if(p.HasDecoded("ReplicatedMovement")&&p.GetType().GetProperty("ReplicatedMovement")?.GetValue(p) is Replay.Models.Unreal.FRepMovement replicated&&Point(replicated.Location)is {}d)
    Emit("movement",ms,g,g.ActorNetGuid,g.ChannelIndex,path,d,decoded:g.WasDecoded,angles:rotation&&replicated.Rotation is {Pitch:var rx,Yaw:var ry,Roll:var rz}&&float.IsFinite(rx)&&float.IsFinite(ry)&&float.IsFinite(rz)?new double[]{rx,ry,rz}:null);
  if(p.HasDecoded("Position")&&p.GetType().GetProperty("Position")?.GetValue(p) is Replay.Models.Unreal.FVector v&&Point(v)is {} pos)Emit("position",ms,g,g.ActorNetGuid,g.ChannelIndex,path,pos,"Position");
- foreach(var (field,vector,spatial) in DecodedSourceFields.Vectors(p,aliases[path].FallbackDataFunctions??Array.Empty<string>()))
+ foreach(var (field,vector,spatial) in DecodedSourceFields.Vectors(p,aliases[path].VectorFields??Array.Empty<string>()))
  {
   var value=Point(vector);if(value is null)continue;
   if(spatial)Emit("position",ms,g,g.ActorNetGuid,g.ChannelIndex,path,value,field,payloadBits:g.PayloadBits,parsedBits:g.ParsedBits,decoded:g.WasDecoded);
   else foreach(var (axis,number) in new[]{("X",value[0]),("Y",value[1]),("Z",value[2])})
     Emit("vectorField",ms,g,g.ActorNetGuid,g.ChannelIndex,path,null,field,payloadBits:g.PayloadBits,parsedBits:g.ParsedBits,decoded:g.WasDecoded,note:"literal-vector-component-coordinate-space-unspecified",field:axis,number:number);
  }
- foreach(var (flagName,flagValue) in DecodedSourceFields.Flags(p,new[]{"Deployed"}.Concat(aliases[path].PersistentDataFunctions??Array.Empty<string>()).Distinct(StringComparer.Ordinal)))Emit("flag",ms,g,g.ActorNetGuid,g.ChannelIndex,path,name:flagName,flag:flagValue);
+ foreach(var (flagName,flagValue) in DecodedSourceFields.Flags(p,new[]{"Deployed"}.Concat(aliases[path].FlagFields??Array.Empty<string>()).Distinct(StringComparer.Ordinal)))Emit("flag",ms,g,g.ActorNetGuid,g.ChannelIndex,path,name:flagName,flag:flagValue);
  foreach(var field in aliases[path].DoubleFields??Array.Empty<string>())
   if(DecodedSourceFields.TryValue(p,field,out var value)&&value is double number&&double.IsFinite(number))
    Emit("doubleField",ms,g,g.ActorNetGuid,g.ChannelIndex,path,name:field,payloadBits:g.PayloadBits,parsedBits:g.ParsedBits,decoded:g.WasDecoded,field:field,number:number);

@@ -25,8 +25,8 @@ internal static class SourceMotionProfiles
         new(
             NanoProjectile,
             "flight",
-            FxSpawnFunctionNameIndex: null,
-            FxSpawnFunctions:
+            StopHandle: null,
+            EffectPaths:
             [
                 "FXC_Killjoy_4_TrapArmed_C",
                 "FXC_Killjoy_4_BeeSwarm_Disabled1_C",
@@ -51,41 +51,41 @@ internal static class SourceMotionProfiles
                 "FXC_Killjoy_X_Bomb_Detonate_C",
                 "FXC_Killjoy_X_DetainmentNotification_C"
             ],
-            PersistentDataFunctions: null,
-            BeginWithFunctions: true,
-            MulticastDataFunctions: ["ClientExplode"]),
+            FlagFields: null,
+            EffectPathProof: true,
+            PhaseFunctions: ["ClientExplode"]),
         new(NanoSwarm, "anchored"),
         new(
             Alarmbot,
             "pawn",
-            PersistentDataFunctions: ["IsBurrowed"]),
+            FlagFields: ["IsBurrowed"]),
         new(Turret, "pawn"),
         new(Lockdown, "anchored"),
         new(Shockwave, "anchored"),
         new(
             "/Game/Characters/Killjoy/S0/Ability_4/Ability_Killjoy_4_RemoteBees_MultiDetonate.Ability_Killjoy_4_RemoteBees_MultiDetonate_C",
             "equipment",
-            CreatorPathFunctions: ["CreatedByCharacter", "AttachParent"],
-            PersistentDataFunctions: ["InPersistentData"]),
+            ReferenceFields: ["CreatedByCharacter", "AttachParent"],
+            FlagFields: ["InPersistentData"]),
         new(
             "/Game/Characters/Killjoy/S0/Ability_Q/Ability_Killjoy_Q_Alarmbot.Ability_Killjoy_Q_Alarmbot_C",
             "equipment",
-            CreatorPathFunctions: ["CreatedByCharacter", "AttachParent", "DeployedActor"],
-            PersistentDataFunctions: ["InPersistentData"]),
+            ReferenceFields: ["CreatedByCharacter", "AttachParent", "DeployedActor"],
+            FlagFields: ["InPersistentData"]),
         new(
             "/Game/Characters/Killjoy/S0/Ability_E/Ability_Killjoy_E_Turret.Ability_Killjoy_E_Turret_C",
             "equipment",
-            CreatorPathFunctions: ["CreatedByCharacter", "AttachParent", "DeployedActor"],
-            PersistentDataFunctions: ["InPersistentData"]),
+            ReferenceFields: ["CreatedByCharacter", "AttachParent", "DeployedActor"],
+            FlagFields: ["InPersistentData"]),
         new(
             "/Game/Characters/Killjoy/S0/Ability_X/Ability_Killjoy_X_Bomb.Ability_Killjoy_X_Bomb_C",
             "equipment",
-            CreatorPathFunctions: ["CreatedByCharacter", "AttachParent"],
-            PersistentDataFunctions: ["InPersistentData"]),
+            ReferenceFields: ["CreatedByCharacter", "AttachParent"],
+            FlagFields: ["InPersistentData"]),
         new(
             "/Game/Characters/Killjoy/S0/Ability_E/Ability_Killjoy_E_TurretAttack.Ability_Killjoy_E_TurretAttack_C",
             "equipment",
-            CreatorPathFunctions: ["AttachParent"])
+            ReferenceFields: ["AttachParent"])
     ];
 
     public static readonly SourceMotionBinding[] FlashSourceProfiles =
@@ -93,11 +93,11 @@ internal static class SourceMotionProfiles
         new(
             "/Game/Characters/Guide/S0/Ability_E/Projectile_Guide_E_HawkFlash.Projectile_Guide_E_HawkFlash_C",
             "flight",
-            FxSpawnFunctionNameIndex: null,
-            FxSpawnFunctions: ["FXC_Guide_E_HawkFlash_Blinded_C"],
-            PersistentDataFunctions: null,
-            FallbackDataFunctions: null,
-            BeginWithFunctions: true),
+            StopHandle: null,
+            EffectPaths: ["FXC_Guide_E_HawkFlash_Blinded_C"],
+            FlagFields: null,
+            VectorFields: null,
+            EffectPathProof: true),
         new(
             "/Game/Characters/Guide/S0/Ability_E/GameObject_Guide_E_HawkFlash_FlashSource.GameObject_Guide_E_HawkFlash_FlashSource_C",
             "anchored")
@@ -135,28 +135,28 @@ internal static class SourceMotionProfiles
         new(
             Drone,
             "pawn",
-            CreatorPathFunctions: ["PlayerState", "Controller"],
-            FxSpawnFunctions:
+            ReferenceFields: ["PlayerState", "Controller"],
+            EffectPaths:
             [
                 "FXC_Hunter_E_DronePossessed_C",
                 "FXC_Hunter_E_Drone_MissileCast_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new(
             Scout,
             "pawn",
-            CreatorPathFunctions: ["PlayerState", "Controller"],
-            FxSpawnFunctions:
+            ReferenceFields: ["PlayerState", "Controller"],
+            EffectPaths:
             [
                 "FXC_Guide_Q_PossessableScout_ScoutPossessed_C",
                 "FXC_Guide_Q_PossessableScout_DashAttack_C",
                 "FXC_Guide_Q_PossessableScout_LocalHitConfirm_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new(
             DroneDart,
             "anchored",
-            CreatorPathFunctions: ["Target"])
+            ReferenceFields: ["Target"])
     ];
 
     public static readonly SourceMotionBinding[] StatusProfiles =
@@ -164,12 +164,12 @@ internal static class SourceMotionProfiles
         new(
             "/Game/Characters/Vampire/S0/Ability_Q/Ability_Vampire_Q_Heal.Ability_Vampire_Q_Heal_C",
             "equipment",
-            CreatorPathFunctions: null,
-            FxSpawnFunctions: null,
-            PersistentDataFunctions: null,
-            FallbackDataFunctions: null,
-            BeginWithFunctions: true,
-            NameContains:
+            ReferenceFields: null,
+            EffectPaths: null,
+            FlagFields: null,
+            VectorFields: null,
+            EffectPathProof: true,
+            EffectPrefixes:
             [
                 "FXC_Vampire_Q_",
                 "FXC_Vampire_E_",
@@ -194,12 +194,12 @@ internal static class SourceMotionProfiles
         new(
             ReynaProjectile,
             "flight",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Vampire_4_NearsightAOE_Nearsight_C",
                 "Default__FXC_Vampire_4_NearsightAOE_Nearsight_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new(ReynaEye, "anchored")
     ];
 
@@ -208,14 +208,14 @@ internal static class SourceMotionProfiles
         new(
             Paranoia,
             "flight",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Wraith_Q_NearsightMissile_Nearsight_C",
                 "Default__FXC_Wraith_Q_NearsightMissile_Nearsight_C",
                 "FXC_Wraith_Q_NearsightMissile_InProjectilePath_C",
                 "Default__FXC_Wraith_Q_NearsightMissile_InProjectilePath_C"
             ],
-            BeginWithFunctions: true)
+            EffectPathProof: true)
     ];
 
     public static readonly SourceMotionBinding[] ObjectProfiles =
@@ -223,7 +223,7 @@ internal static class SourceMotionProfiles
         new(
             "/Game/Characters/Hunter/S0/Ability_Q/GameObject_Hunter_Q_SonarBolt.GameObject_Hunter_Q_SonarBolt_C",
             "anchored",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Hunter_Q_RevealTarget_C",
                 "Default__FXC_Hunter_Q_RevealTarget_C",
@@ -245,7 +245,7 @@ internal static class SourceMotionProfiles
                 "FXC_Hunter_E_RevealTarget_Aimed_C",
                 "FXC_Hunter_Drone_BeingWatched_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new("/Game/Characters/Hunter/S0/Ability_Q/GameObject_Hunter_Q_SonarPing.GameObject_Hunter_Q_SonarPing_C", "anchored"),
         new("/Game/Characters/Hunter/S0/Ability_4/GameObject_Hunter_4_ExplosiveBolt_Explosion.GameObject_Hunter_4_ExplosiveBolt_Explosion_C", "anchored")
     ];
@@ -307,7 +307,7 @@ internal static class SourceMotionProfiles
         new(
             PandemicSmokeGrenade,
             "flight",
-            FxSpawnFunctionNameIndex: 3),
+            StopHandle: 3),
         new(PandemicScreenProjectile, "flight"),
         new(
             PandemicScreenManager,
@@ -324,12 +324,12 @@ internal static class SourceMotionProfiles
         new(
             PandemicAcidProjectile,
             "flight",
-            FxSpawnFunctionNameIndex: 3),
+            StopHandle: 3),
         new(
             PandemicAcidPatch,
             "anchored",
-            PersistentDataFunctions: ["HasSuccessfullyHit"],
-            MulticastDataFunctions: ["BeginFadeOut"]),
+            FlagFields: ["HasSuccessfullyHit"],
+            PhaseFunctions: ["BeginFadeOut"]),
         new(PandemicPitPatch, "anchored"),
         new(HarborCascadeProjectile, "flight"),
         new(HarborCascadeField, "anchored"),
@@ -340,13 +340,13 @@ internal static class SourceMotionProfiles
         new(
             HarborReckoningWave,
             "anchored",
-            MulticastDataFunctions: ["MulticastStopWave"],
-            StopWithFunctions: ["MulticastStopWave"]),
+            PhaseFunctions: ["MulticastStopWave"],
+            ParameterFunctions: ["MulticastStopWave"]),
         new(
             HarborReckoningChunk,
             "anchored",
-            MulticastDataFunctions: ["MulticastInitialize", "MulticastWallStartLinger", "MulticastPlayFastOutro"],
-            StopWithFunctions: ["MulticastInitialize", "MulticastWallStartLinger"])
+            PhaseFunctions: ["MulticastInitialize", "MulticastWallStartLinger", "MulticastPlayFastOutro"],
+            ParameterFunctions: ["MulticastInitialize", "MulticastWallStartLinger"])
     ];
 
     public const string CashewSpider =
@@ -405,37 +405,37 @@ internal static class SourceMotionProfiles
         new(
             CashewSpider,
             "pawn",
-            CreatorPathFunctions: ["PlayerState", "Controller"]),
+            ReferenceFields: ["PlayerState", "Controller"]),
         new(CashewSonarPing, "anchored"),
         new(
             CashewSpiderAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             CashewSelfDestructAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(CashewShellShockProjectile, "flight"),
         new(
             CashewShellShockBounce,
             "flight",
-            CreatorPathFunctions: ["AttachParent", "AttachComponent"]),
+            ReferenceFields: ["AttachParent", "AttachComponent"]),
         new(CashewShellShockObject, "anchored"),
         new(
             CashewShellShockAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             CashewMissilePawn,
             "pawn",
-            FallbackDataFunctions: ["EndingStrikeLocation"],
-            MulticastDataFunctions: ["BeginLanding"]),
+            VectorFields: ["EndingStrikeLocation"],
+            PhaseFunctions: ["BeginLanding"]),
         new(
             CashewMortar,
             "anchored",
-            MulticastDataFunctions:
+            PhaseFunctions:
             [
                 "MulticastOnInitialPreWindupStart",
                 "MulticastOnPreWindupStart",
@@ -447,13 +447,13 @@ internal static class SourceMotionProfiles
         new(
             CashewAirstrikeAbility,
             "equipment",
-            CreatorPathFunctions: ["Seeking Missile Actor"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["Seeking Missile Actor"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             CashewSegment,
             "anchored",
-            MulticastDataFunctions:
+            PhaseFunctions:
             [
                 "Enable Minimap Tell",
                 "Finished Activations",
@@ -464,8 +464,8 @@ internal static class SourceMotionProfiles
         new(
             CashewUltAirstrikeAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"])
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"])
     ];
 
     public const string NoxBarbedAbility =
@@ -506,48 +506,48 @@ internal static class SourceMotionProfiles
         new(
             NoxBarbedProjectile,
             "flight",
-            PersistentDataFunctions: ["Hidden"]),
+            FlagFields: ["Hidden"]),
         new(NoxBarbedObject, "anchored"),
         new(
             NoxBarbedPatch,
             "anchored",
-            MulticastDataFunctions: ["BeginFadeOut"]),
+            PhaseFunctions: ["BeginFadeOut"]),
         new(
             NoxBarbedAbility,
             "equipment",
-            CreatorPathFunctions: ["CreatedByCharacter", "AttachParent"],
-            PersistentDataFunctions: ["InPersistentData"],
-            StopWithFunctions: ["AuthOnRecalled"]),
+            ReferenceFields: ["CreatedByCharacter", "AttachParent"],
+            FlagFields: ["InPersistentData"],
+            ParameterFunctions: ["AuthOnRecalled"]),
         new(
             NoxWallTrap,
             "anchored",
-            StopWithFunctions: ["MulticastInitializeTrapAnchors"],
-            MulticastDataFunctions: ["MulticastStartTrapOutroEffects"]),
+            ParameterFunctions: ["MulticastInitializeTrapAnchors"],
+            PhaseFunctions: ["MulticastStartTrapOutroEffects"]),
         new(
             NoxWall,
             "anchored",
-            MulticastDataFunctions: ["MulticastEnableDynamicCollision"],
-            StopWithFunctions: ["MulticastInitializeWall"]),
+            PhaseFunctions: ["MulticastEnableDynamicCollision"],
+            ParameterFunctions: ["MulticastInitializeWall"]),
         new(
             NoxWallAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            StopWithFunctions: ["OnRecalled"]),
+            FlagFields: ["InPersistentData"],
+            ParameterFunctions: ["OnRecalled"]),
         new(
             NoxFlashSource,
             "anchored",
-            StopWithFunctions: ["MulticastDeployTrap"]),
+            ParameterFunctions: ["MulticastDeployTrap"]),
         new(
             NoxFlashTrapAbility,
             "equipment",
-            CreatorPathFunctions: ["FlashTrap"],
-            PersistentDataFunctions: ["InPersistentData"]),
+            ReferenceFields: ["FlashTrap"],
+            FlagFields: ["InPersistentData"]),
         new(
             NoxDisarmAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            NameContains: ["FXC_Nox_"],
-            BeginWithFunctions: true),
+            FlagFields: ["InPersistentData"],
+            EffectPrefixes: ["FXC_Nox_"],
+            EffectPathProof: true),
         new(NoxDisarmPulse, "anchored")
     ];
 
@@ -568,13 +568,13 @@ internal static class SourceMotionProfiles
         new(
             SeekerAbility,
             "equipment",
-            CreatorPathFunctions: ["CreatedByCharacter", "AttachParent"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["CreatedByCharacter", "AttachParent"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             SeekerAttack,
             "equipment",
-            CreatorPathFunctions: ["AttachParent"])
+            ReferenceFields: ["AttachParent"])
     ];
 
     public const string BreachFusionAbility =
@@ -609,33 +609,33 @@ internal static class SourceMotionProfiles
         new(
             BreachFusionAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(BreachFusionObject, "anchored"),
         new(BreachFusionProjectile, "flight"),
         new(
             BreachFlashAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(BreachFlashProjectile, "flight"),
         new(
             BreachFissureAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             BreachFissureSegment,
             "anchored",
-            FallbackDataFunctions: ["CharacterLocation"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["DetonateZone"],
-            StopWithFunctions: ["SetSizeFromCharge"]),
+            VectorFields: ["CharacterLocation"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["DetonateZone"],
+            ParameterFunctions: ["SetSizeFromCharge"]),
         new(
             BreachShockwaveAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(BreachShockwavePulse, "anchored")
     ];
 
@@ -677,40 +677,40 @@ internal static class SourceMotionProfiles
         new(
             SargeStimAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(SargeStimProjectile, "flight"),
         new(
             SargeStimObject,
             "anchored",
-            MulticastDataFunctions: ["OnActivateDropPod"]),
+            PhaseFunctions: ["OnActivateDropPod"]),
         new(
             SargeMolotovAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(SargeMolotovProjectile, "flight"),
         new(
             SargeMolotovPatch,
             "anchored",
-            MulticastDataFunctions: ["BeginFadeOut"]),
+            PhaseFunctions: ["BeginFadeOut"]),
         new(
             SargeSmokeAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(SargeSmokeManager, "anchored"),
         new(SargeSmoke, "anchored"),
         new(
             SargeOrbitalAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             SargeOrbitalObject,
             "anchored",
-            FallbackDataFunctions: ["Position"],
-            MulticastDataFunctions: ["BeginLaserFadeOut", "ReplicateLaserFire"])
+            VectorFields: ["Position"],
+            PhaseFunctions: ["BeginLaserFadeOut", "ReplicateLaserFire"])
     ];
 
     public const string ChamberTrapAbility =
@@ -742,22 +742,22 @@ internal static class SourceMotionProfiles
         new(
             ChamberTrapAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(
             ChamberPatch,
             "anchored",
-            MulticastDataFunctions: ["BeginFadeOut"]),
+            PhaseFunctions: ["BeginFadeOut"]),
         new(
             ChamberPistolAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(ChamberPistolGun, "equipment"),
         new(
             ChamberTetherAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastRecallTeleport"],
-            FxSpawnFunctions:
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastRecallTeleport"],
+            EffectPaths:
             [
                 "FXC_Deadeye_Q_TeleportCharged_WorldPostProcessWithOutlines_C",
                 "FXC_Deadeye_E_Teleport_Depart_C",
@@ -774,15 +774,15 @@ internal static class SourceMotionProfiles
                 "FXC_Deadeye_Pistol_CycleZoom_C",
                 "FXC_Deadeye_Sniper_CycleZoom_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new(
             ChamberTether,
             "anchored",
-            MulticastDataFunctions: ["TeleporterUsed"]),
+            PhaseFunctions: ["TeleporterUsed"]),
         new(
             ChamberGiantslayerAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(ChamberGiantslayerGun, "equipment")
     ];
 
@@ -809,20 +809,20 @@ internal static class SourceMotionProfiles
         new(
             CypherTripAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(
             CypherCageAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(
             CypherCameraAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(CypherUnpossessAbility, "equipment"),
         new(
             CypherNeuralAbility,
             "equipment",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Gumshoe_X_InterrogateTimer_C",
                 "FXC_Gumshoe_X_Cast_C",
@@ -833,8 +833,8 @@ internal static class SourceMotionProfiles
                 "FXC_Gumshoe_X_RevealLocation_Prototype_Reping_C",
                 "FXC_Gumshoe_X_Telegraph_Timer_Prototype_Reping_C"
             ],
-            PersistentDataFunctions: ["InPersistentData"],
-            BeginWithFunctions: true),
+            FlagFields: ["InPersistentData"],
+            EffectPathProof: true),
         new(CypherNeuralHat, "anchored")
     ];
 
@@ -873,25 +873,25 @@ internal static class SourceMotionProfiles
         new(
             FadeWolfAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             FadeTetherAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(FadeTetherProjectile, "flight"),
         new(FadeTetherSphere, "anchored"),
         new(
             FadeHauntAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(FadeHauntProjectile, "flight"),
         new(
             FadeHauntSource,
             "anchored",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_BountyHunter_E_LoSReveal_C",
                 "FXC_BountyHunter_WhileTrailed_C",
@@ -902,17 +902,17 @@ internal static class SourceMotionProfiles
                 "FXC_BountyHunter_X_HitConfirm_C",
                 "FXC_BountyHunter_X_ApplyBuffVictim_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new(
             FadeNightfallAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(FadeNightfallWave, "anchored"),
         new(
             FadePassiveAbility,
             "equipment",
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"])
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"])
     ];
 
     public const string GekkoMoshAbility =
@@ -971,76 +971,76 @@ internal static class SourceMotionProfiles
         new(
             GekkoMoshAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(GekkoMoshProjectile, "flight"),
         new(
             GekkoMoshPatch,
             "anchored",
-            MulticastDataFunctions: ["Do Explosion", "BeginFadeOut"]),
+            PhaseFunctions: ["Do Explosion", "BeginFadeOut"]),
         new(
             GekkoWingmanAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             GekkoWingmanPawn,
             "pawn",
-            MulticastDataFunctions: ["Activate Seek", "Bot Using Feedback"],
-            StopWithFunctions: ["HandleTargetSelected", "Attack"]),
+            PhaseFunctions: ["Activate Seek", "Bot Using Feedback"],
+            ParameterFunctions: ["HandleTargetSelected", "Attack"]),
         new(
             GekkoDizzyAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             GekkoDizzyWave,
             "flight",
-            NameContains: ["FXC_Aggrobot_GoopFlash_Buff", "FXC_Aggrobot_Reclaim"],
-            MulticastDataFunctions: ["MulticastOnProjectileFired"],
-            BeginWithFunctions: true,
-            StopWithFunctions: ["MulticastPlayProjectileAudio", "Destroyed Logic"]),
+            EffectPrefixes: ["FXC_Aggrobot_GoopFlash_Buff", "FXC_Aggrobot_Reclaim"],
+            PhaseFunctions: ["MulticastOnProjectileFired"],
+            EffectPathProof: true,
+            ParameterFunctions: ["MulticastPlayProjectileAudio", "Destroyed Logic"]),
         new(GekkoDizzyShot, "flight"),
         new(GekkoDizzyFall, "flight"),
         new(
             GekkoThrashAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"],
-            NameContains: ["FXC_Aggrobot_"],
-            BeginWithFunctions: true),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
+            EffectPrefixes: ["FXC_Aggrobot_"],
+            EffectPathProof: true),
         new(
             GekkoThrashPawnAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(
             GekkoThrashPawn,
             "pawn",
-            CreatorPathFunctions: ["PlayerState", "Controller"]),
+            ReferenceFields: ["PlayerState", "Controller"]),
         new(
             GekkoOrbMosh,
             "anchored",
-            PersistentDataFunctions: ["Hidden"],
-            MulticastDataFunctions: ["Pause Expiration Timer", "Start Shrinking"]),
+            FlagFields: ["Hidden"],
+            PhaseFunctions: ["Pause Expiration Timer", "Start Shrinking"]),
         new(
             GekkoOrbWingman,
             "anchored",
-            PersistentDataFunctions: ["Hidden"],
-            MulticastDataFunctions: ["Pause Expiration Timer", "Start Shrinking"]),
+            FlagFields: ["Hidden"],
+            PhaseFunctions: ["Pause Expiration Timer", "Start Shrinking"]),
         new(
             GekkoOrbWingmanPlanted,
             "anchored",
-            PersistentDataFunctions: ["Hidden"]),
+            FlagFields: ["Hidden"]),
         new(
             GekkoOrbDizzy,
             "anchored",
-            PersistentDataFunctions: ["Hidden"],
-            MulticastDataFunctions: ["Pause Expiration Timer", "Start Shrinking"]),
+            FlagFields: ["Hidden"],
+            PhaseFunctions: ["Pause Expiration Timer", "Start Shrinking"]),
         new(
             GekkoOrbThrash,
             "anchored",
-            PersistentDataFunctions: ["Hidden"],
-            MulticastDataFunctions: ["Pause Expiration Timer", "Start Shrinking"])
+            FlagFields: ["Hidden"],
+            PhaseFunctions: ["Pause Expiration Timer", "Start Shrinking"])
     ];
 
     public const string HushPullBlastAbility =
@@ -1081,26 +1081,26 @@ internal static class SourceMotionProfiles
         new(
             HushPullBlastAbility,
             "equipment",
-            CreatorPathFunctions: ["Spawned Blast"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["Spawned Blast"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(HushPullBlastObject, "anchored"),
         new(
             HushPullAbility,
             "equipment",
-            CreatorPathFunctions: ["Projectile"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["Projectile"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             HushPullProjectile,
             "flight",
-            FallbackDataFunctions: ["Selected Point"]),
+            VectorFields: ["Selected Point"]),
         new(
             HushPullUnderhand,
             "flight",
-            CreatorPathFunctions: ["AttachParent", "AttachComponent"],
-            FallbackDataFunctions: ["Selected Point"],
-            MulticastDataFunctions:
+            ReferenceFields: ["AttachParent", "AttachComponent"],
+            VectorFields: ["Selected Point"],
+            PhaseFunctions:
             [
                 "HideRedirectGuides",
                 "MulticastUnhideFromHolster",
@@ -1113,8 +1113,8 @@ internal static class SourceMotionProfiles
         new(
             HushSuspensionAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(HushLevitateZone, "anchored"),
         new(HushForceProxy, "anchored"),
         new(HushForceManager, "anchored"),
@@ -1159,39 +1159,39 @@ internal static class SourceMotionProfiles
         new(
             MiksThumperAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["Multicast_UnHideThumperBone", "MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["Multicast_UnHideThumperBone", "MulticastOnItemMovedToPersistentData"]),
         new(MiksConcussProjectile, "flight"),
         new(
             MiksConcussObject,
             "anchored",
-            MulticastDataFunctions: ["Lift"]),
+            PhaseFunctions: ["Lift"]),
         new(MiksConcussPulse, "anchored"),
         new(MiksHealProjectile, "flight"),
         new(
             MiksHealObject,
             "anchored",
-            MulticastDataFunctions: ["Lift"]),
+            PhaseFunctions: ["Lift"]),
         new(
             MiksHarmonizeAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             MiksSmokeAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(MiksSmoke, "anchored"),
         new(
             MiksSonicNativeAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             MiksSonicNativeWave,
             "anchored",
-            MulticastDataFunctions: ["Multicast Timer Expired"])
+            PhaseFunctions: ["Multicast Timer Expired"])
     ];
 
     public const string NeonTunnelAbility =
@@ -1229,47 +1229,47 @@ internal static class SourceMotionProfiles
         new(
             NeonTunnelAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             NeonTunnel,
             "anchored",
-            MulticastDataFunctions: ["BeginBuildingWall"]),
+            PhaseFunctions: ["BeginBuildingWall"]),
         new(NeonTunnelProjectile, "flight"),
         new(
             NeonSprintAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"],
-            FxSpawnFunctions:
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
+            EffectPaths:
             [
                 "FXC_Sprinter_E_SprintingActive_C",
                 "FXC_Sprinter_CrouchSlide_C",
                 "FXC_Sprinter_X_Beam_Ability_C"
             ],
-            NameContains: ["FXC_Sprinter_"],
-            BeginWithFunctions: true),
+            EffectPrefixes: ["FXC_Sprinter_"],
+            EffectPathProof: true),
         new(
             NeonBoltAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(NeonBoltProjectile, "flight"),
         new(NeonBoltSphere, "anchored"),
         new(
             NeonOverdriveAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             NeonOverdriveGun,
             "equipment",
-            CreatorPathFunctions: ["OwningPrimaryDataAsset"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["OwningPrimaryDataAsset"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             NeonPassiveAbility,
             "equipment",
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"])
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"])
     ];
 
     public const string OmenStepAbility =
@@ -1292,9 +1292,9 @@ internal static class SourceMotionProfiles
         new(
             OmenStepAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"],
-            FxSpawnFunctions:
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
+            EffectPaths:
             [
                 "FXC_Wraith_E_TargetingVisuals_C",
                 "FXC_Wraith_E_ShortTeleport_Depart_C",
@@ -1303,19 +1303,19 @@ internal static class SourceMotionProfiles
                 "FXC_Wraith_X_GlobalTeleport_Depart_C",
                 "FXC_Wraith_X_GlobalTeleport_EtherealFormMovementLocked_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new(
             OmenParanoiaAbility,
             "equipment",
-            CreatorPathFunctions: ["Projectile", "WarningActor"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["Projectile", "WarningActor"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(OmenTrajectoryWarning, "anchored"),
         new(
             OmenGlobalAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(OmenIntention, "anchored")
     ];
 
@@ -1337,14 +1337,14 @@ internal static class SourceMotionProfiles
         new(
             PhoenixMolotovAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(PhoenixMolotovProjectile, "flight"),
         new(
             PhoenixUltAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            FxSpawnFunctions:
+            FlagFields: ["InPersistentData"],
+            EffectPaths:
             [
                 "FXC_Phoenix_X_Active_Production_C",
                 "FXC_Phoenix_X_Timeout_Production_C",
@@ -1363,7 +1363,7 @@ internal static class SourceMotionProfiles
                 "FXC_Phoenix_Q_WallBlind_Production_C",
                 "FXC_Phoenix_FireDamage_Production_C"
             ],
-            BeginWithFunctions: true)
+            EffectPathProof: true)
     ];
 
     public const string RazeBotAbility =
@@ -1404,29 +1404,29 @@ internal static class SourceMotionProfiles
         new(
             RazeBotAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnBoombaNoLongerActivatable", "MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnBoombaNoLongerActivatable", "MulticastOnItemMovedToPersistentData"]),
         new(RazeBotPawn, "pawn"),
         new(
             RazeSatchelAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(RazeSatchelProjectile, "flight"),
         new(RazeSatchelExplosion, "anchored"),
         new(
             RazePaintAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(RazePaintPrimary, "flight"),
         new(RazePaintSecondary, "flight"),
         new(RazePaintSpawner, "flight"),
         new(
             RazeShowstopperAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(RazeRocket, "flight")
     ];
 
@@ -1459,32 +1459,32 @@ internal static class SourceMotionProfiles
         new(
             SageWallAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(SageWall, "anchored"),
         new(
             SageWallSegment,
             "anchored",
-            PersistentDataFunctions: ["IsAlive"],
-            MulticastDataFunctions: ["DisableCollision"]),
+            FlagFields: ["IsAlive"],
+            PhaseFunctions: ["DisableCollision"]),
         new(
             SageSlowAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(SageSlowProjectile, "flight"),
         new(
             SageSlowPatch,
             "anchored",
-            MulticastDataFunctions: ["MulticastBeginDissipate"]),
+            PhaseFunctions: ["MulticastBeginDissipate"]),
         new(
             SageHealAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(
             SageResurrectAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"])
+            FlagFields: ["InPersistentData"])
     ];
 
     public const string YoruDecoyAbility =
@@ -1513,32 +1513,32 @@ internal static class SourceMotionProfiles
         new(
             YoruDecoyAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             YoruTeleportAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             YoruTeleportMoving,
             "pawn",
-            MulticastDataFunctions: PawnAbilityWindow.GatecrashFunctions),
+            PhaseFunctions: PawnAbilityWindow.GatecrashFunctions),
         new(
             YoruTeleportStationary,
             "pawn",
-            MulticastDataFunctions: PawnAbilityWindow.GatecrashFunctions),
+            PhaseFunctions: PawnAbilityWindow.GatecrashFunctions),
         new(
             YoruFlashAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             YoruCloakAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"],
-            FxSpawnFunctions:
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
+            EffectPaths:
             [
                 "/Game/Characters/Stealth/S0/Ability_X/FXC_Stealth_StartCloak",
                 "/Game/Characters/Stealth/S0/Ability_X/FXC_Stealth_X_Cloaked",
@@ -1546,7 +1546,7 @@ internal static class SourceMotionProfiles
                 "/Game/Characters/Stealth/S0/Ability_X/FXC_Stealth_DeCloak",
                 "/Game/Characters/Stealth/S0/Ability_X/FXC_Stealth_SoftRevealWarning"
             ],
-            BeginWithFunctions: true)
+            EffectPathProof: true)
     ];
 
     public const string IsoWaveAbility =
@@ -1593,38 +1593,38 @@ internal static class SourceMotionProfiles
         new(
             IsoWaveAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(IsoMovingCover, "anchored"),
         new(IsoMovingCoverSlower, "anchored"),
         new(
             IsoMissileAbility,
             "equipment",
-            CreatorPathFunctions: ["Projectile", "WarningActor"],
-            PersistentDataFunctions: ["InPersistentData"]),
+            ReferenceFields: ["Projectile", "WarningActor"],
+            FlagFields: ["InPersistentData"]),
         new(IsoMissile, "flight"),
         new(IsoMissileWarning, "anchored"),
         new(
             IsoBallAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(IsoOrb, "anchored"),
         new(
             IsoShield,
             "anchored",
-            CreatorPathFunctions: ["AttachParent", "AttachComponent"]),
+            ReferenceFields: ["AttachParent", "AttachComponent"]),
         new(
             IsoArenaAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"]),
+            FlagFields: ["InPersistentData"]),
         new(
             IsoArena,
             "anchored",
-            CreatorPathFunctions: ["AssignedPlayspace"]),
+            ReferenceFields: ["AssignedPlayspace"]),
         new(
             IsoArenaCover,
             "anchored",
-            CreatorPathFunctions: ["AttachParent", "AttachComponent"],
-            PersistentDataFunctions: ["Hidden"]),
+            ReferenceFields: ["AttachParent", "AttachComponent"],
+            FlagFields: ["Hidden"]),
         new(IsoLineCapture, "anchored")
     ];
 
@@ -1645,9 +1645,9 @@ internal static class SourceMotionProfiles
         new(
             JettDash,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"],
-            FxSpawnFunctions:
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
+            EffectPaths:
             [
                 "FXC_Wushu_E_AbilityActive_C",
                 "FXC_Wushu_E_Primed_C",
@@ -1660,17 +1660,17 @@ internal static class SourceMotionProfiles
                 "FXC_Wushu_X_DaggerThrow4_C",
                 "FXC_Wushu_X_DaggerThrowAll_C"
             ],
-            BeginWithFunctions: true),
+            EffectPathProof: true),
         new(
             JettBoost,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             JettDaggers,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(JettGlide, "equipment")
     ];
 
@@ -1697,17 +1697,17 @@ internal static class SourceMotionProfiles
         new(
             KayoSemtexAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             KayoKnifeAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             KayoUltAbility,
             "equipment",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Grenadier_X_Empowered_C",
                 "FXC_Grenadier_X_Downed_C",
@@ -1717,9 +1717,9 @@ internal static class SourceMotionProfiles
                 "FXC_Grenadier_X_WorldPulse_Last_C",
                 "FXC_Grenadier_PoweredOff_C"
             ],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"],
-            BeginWithFunctions: true),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
+            EffectPathProof: true),
         new(KayoUltPulse, "anchored")
     ];
 
@@ -1755,28 +1755,28 @@ internal static class SourceMotionProfiles
         new(
             TerraSlowAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(TerraSlowProjectile, "flight"),
         new(TerraSlowExplosion, "anchored"),
         new(
             TerraRewindAbility,
             "equipment",
-            PersistentDataFunctions: ["IsRecording", "IsRewinding"],
-            MulticastDataFunctions: ["Multicast_OnSuccessfulCast", "MulticastOnItemMovedToPersistentData"],
-            FallbackDataFunctions: ["RewindEndPointLocation"]),
+            FlagFields: ["IsRecording", "IsRewinding"],
+            PhaseFunctions: ["Multicast_OnSuccessfulCast", "MulticastOnItemMovedToPersistentData"],
+            VectorFields: ["RewindEndPointLocation"]),
         new(TerraRewindTarget, "anchored"),
         new(TerraRewindObservers, "flight"),
         new(
             TerraDashAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             TerraBeamAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["HandleRoundReset"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["HandleRoundReset"]),
         new(TerraBeam, "anchored")
     ];
 
@@ -1815,34 +1815,34 @@ internal static class SourceMotionProfiles
         new(
             PineTPAbility,
             "equipment",
-            CreatorPathFunctions: ["Current Usable Target"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["Current Usable Target"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(
             PineTPObject,
             "anchored",
-            PersistentDataFunctions: ["Hidden"]),
+            FlagFields: ["Hidden"]),
         new(
             PineSeizeAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(PineTrapGrenade, "flight"),
         new(PineSeizeTrap, "anchored"),
         new(PineTether, "anchored"),
         new(
             PineEaterAbility,
             "equipment",
-            CreatorPathFunctions: ["Spawned Deployable"],
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"]),
+            ReferenceFields: ["Spawned Deployable"],
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"]),
         new(PineEaterPawn, "pawn"),
         new(PineEaterSpawner, "flight"),
         new(
             PineEvoAbility,
             "equipment",
-            PersistentDataFunctions: ["InPersistentData"],
-            MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"])
+            FlagFields: ["InPersistentData"],
+            PhaseFunctions: ["MulticastOnItemMovedToPersistentData"])
     ];
 
     public static readonly SourceMotionBinding[] Current = BuildCurrent();
@@ -1854,64 +1854,64 @@ internal static class SourceMotionProfiles
             new(
                 "/Game/Characters/Rift/S0/Ability_X/GameObject_Rift_X_Markers.GameObject_Rift_X_Markers_C",
                 "anchored",
-                PersistentDataFunctions: ["Hidden", "IsPlacedInWorld"],
-                MulticastDataFunctions: ["MulticastDeactivateRift"]),
+                FlagFields: ["Hidden", "IsPlacedInWorld"],
+                PhaseFunctions: ["MulticastDeactivateRift"]),
             new("/Game/Characters/Rift/S0/Ability_X/WorldTargeting/Rift_TargetingForm_PC.Rift_TargetingForm_PC_C", "equipment"),
             new("/Game/Characters/Rift/S0/Ability_E/GameObject_Rift_E_SmokeZone.GameObject_Rift_E_SmokeZone_C", "anchored"),
             new("/Game/Characters/Rift/S0/Ability_E/GameObject_Rift_E_SmokeZone_Fake.GameObject_Rift_E_SmokeZone_Fake_C", "anchored"),
             new("/Game/Characters/Rift/S0/Ability_4/BlackHole/GameObject_Rift_4_BlackHole.GameObject_Rift_4_BlackHole_C", "anchored"),
-            new("/Game/Characters/Rift/S0/Ability_Q/GameObject_Rift_Q_FlashBurst.GameObject_Rift_Q_FlashBurst_C", "anchored", PersistentDataFunctions: ["Hidden"]),
+            new("/Game/Characters/Rift/S0/Ability_Q/GameObject_Rift_Q_FlashBurst.GameObject_Rift_Q_FlashBurst_C", "anchored", FlagFields: ["Hidden"]),
             new("/Game/Characters/Rift/S0/Ability_X/WorldTargeting/GlobalWall/GameObject_Rift_X_GlobalWall.GameObject_Rift_X_GlobalWall_C", "anchored"),
             new("/Game/Characters/Cable/S0/Ability_E/Projectile_CableJam_InAir.Projectile_CableJam_InAir_C", "flight", new uint?(3)),
             new("/Game/Characters/Cable/S0/Ability_E/GameObject_CableJamRoot.GameObject_CableJamRoot_C", "anchored"),
             new(
                 "/Game/Characters/Cable/S0/Ability_E/GameObject_CableJam_CableDeployer_Precomputed.GameObject_CableJam_CableDeployer_Precomputed_C",
                 "anchored",
-                MulticastDataFunctions: ["EnableNodeCollision", "SolidifyCableEvent"],
-                StopWithFunctions: ["MulticastInitialize"]),
+                PhaseFunctions: ["EnableNodeCollision", "SolidifyCableEvent"],
+                ParameterFunctions: ["MulticastInitialize"]),
             new(
                 "/Game/Characters/Cable/S0/Ability_Q/GameObject_StealthingTrap_SoundSensor.GameObject_StealthingTrap_SoundSensor_C",
                 "anchored",
-                MulticastDataFunctions: ["MulticastDeployed", "MulticastBeginStealthTrap", "ReplDetectedValidTarget"]),
+                PhaseFunctions: ["MulticastDeployed", "MulticastBeginStealthTrap", "ReplDetectedValidTarget"]),
             new(
                 "/Game/Characters/Cable/S0/Ability_Q/GameObject_SoundSensor_SweetSpotFissure.GameObject_SoundSensor_SweetSpotFissure_C",
                 "anchored",
-                MulticastDataFunctions: ["DetonateZone"]),
+                PhaseFunctions: ["DetonateZone"]),
             new("/Game/Characters/Cable/S0/Ability_4/Projectile_Cable_4_NetToss.Projectile_Cable_4_NetToss_C", "flight", new uint?(3)),
             new(
                 "/Game/Characters/Cable/S0/Ability_4/Patch_Cable_4_NetToss.Patch_Cable_4_NetToss_C",
                 "anchored",
-                MulticastDataFunctions: ["BeginFadeOut"]),
+                PhaseFunctions: ["BeginFadeOut"]),
             new(
                 "/Game/Characters/Cable/S0/Ability_4/GameObject_Cable_4_RemovableNet.GameObject_Cable_4_RemovableNet_C",
                 "anchored",
-                CreatorPathFunctions: ["Target", "AttachParent"]),
+                ReferenceFields: ["Target", "AttachParent"]),
             new(
                 "/Game/Characters/Cable/S0/Ability_X/Actor_FishingHook.Actor_FishingHook_C",
                 "anchored",
-                CreatorPathFunctions: ["Mother Node", "Active Tether"],
-                MulticastDataFunctions: ["Multicast Mother Node Spawned"],
-                StopWithFunctions: ["Multicast Stop Collider"]),
+                ReferenceFields: ["Mother Node", "Active Tether"],
+                PhaseFunctions: ["Multicast Mother Node Spawned"],
+                ParameterFunctions: ["Multicast Stop Collider"]),
             new(
                 "/Game/Characters/Cable/S0/Ability_X/GameObject_FishingHook_CageSphere.GameObject_FishingHook_CageSphere_C",
                 "anchored",
-                StopWithFunctions: ["StartRescueMission"]),
+                ParameterFunctions: ["StartRescueMission"]),
             new(
                 "/Game/Characters/Cable/S0/Ability_X/GameObject_FishingHook_BouncingTrajectoryWarning.GameObject_FishingHook_BouncingTrajectoryWarning_C",
                 "anchored",
-                StopWithFunctions: ["Multicast Initialize Segment"]),
+                ParameterFunctions: ["Multicast Initialize Segment"]),
             new(
                 "/Game/Characters/Cable/S0/Ability_X/GameObject_Spline.GameObject_Spline_C",
                 "anchored",
-                StopWithFunctions: ["Multicast_InitializeSpline"]),
+                ParameterFunctions: ["Multicast_InitializeSpline"]),
             new(
                 "/Game/Characters/Smonk/S0/Ability_4/ReactiveArmor/Ability_Smonk_BFArmor_Reactive.Ability_Smonk_BFArmor_Reactive_C",
                 "equipment",
-                CreatorPathFunctions: ["CreatedByCharacter", "AttachParent"],
-                PersistentDataFunctions: ["InPersistentData"],
-                MulticastDataFunctions: ["MulticastOnItemMovedToPersistentData"],
-                NameContains: ["FXC_Smonk"],
-                BeginWithFunctions: true),
+                ReferenceFields: ["CreatedByCharacter", "AttachParent"],
+                FlagFields: ["InPersistentData"],
+                PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
+                EffectPrefixes: ["FXC_Smonk"],
+                EffectPathProof: true),
             new("/Game/Characters/Grenadier/S0/Ability_E/Projectile_Grenadier_E_SuppressionBlade.Projectile_Grenadier_E_SuppressionBlade_C", "flight", new uint?(3)),
             new(KayoPulse, "anchored"),
             new("/Game/Characters/Grenadier/S0/Ability_Q/Projectile_Grenadier_Q_SemtexBasic.Projectile_Grenadier_Q_SemtexBasic_C", "flight", new uint?(3)),
@@ -1930,14 +1930,14 @@ internal static class SourceMotionProfiles
         profiles.Add(new(
             MeddleExplosion,
             "anchored",
-            FxSpawnFunctions: ["FXC_SmonkDeception_C"]));
+            EffectPaths: ["FXC_SmonkDeception_C"]));
 
         profiles.Add(new("/Game/Characters/Deadeye/S0/Ability_4/Projectile_Deadeye_4_Trap_Dart.Projectile_Deadeye_4_Trap_Dart_C", "flight"));
         profiles.Add(new("/Game/Characters/Gumshoe/S0/Ability_Q/Projectile_Gumshoe_Q_CageTrap.Projectile_Gumshoe_Q_CageTrap_C", "flight", new uint?(3)));
         profiles.Add(new(
             Tripwire,
             "anchored",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Gumshoe_4_ChainActor_C",
                 "FXC_Gumshoe_4_ChainActor_Secondary_C",
@@ -1952,22 +1952,22 @@ internal static class SourceMotionProfiles
         profiles.Add(new(
             YoruDecoyPawn,
             "pawn",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "/Game/Characters/Stealth/S0/Ability_4/FXC_Stealth_4_Decoy_Cast",
                 "/Game/Characters/Stealth/S0/Ability_4/FXC_Stealth_4_CloneFlashCharging",
                 "/Game/Characters/Stealth/S0/Ability_4/FXC_Stealth_4_FlashExplosion",
                 "/Game/Characters/Stealth/S0/Ability_4/FXC_Stealth_4_Blinded"
             ],
-            BeginWithFunctions: true));
+            EffectPathProof: true));
         profiles.Add(new(
             "/Game/Characters/Deadeye/S0/Ability_4/GameObject_Deadeye_E_Trap.GameObject_Deadeye_E_Trap_C",
             "anchored",
-            FxSpawnFunctions: ["FXC_Deadeye_4_HitConfirm_C", "FXC_Deadeye_4_Trap_Slowed_C"]));
+            EffectPaths: ["FXC_Deadeye_4_HitConfirm_C", "FXC_Deadeye_4_Trap_Slowed_C"]));
         profiles.Add(new(
             "/Game/Characters/Gumshoe/S0/Ability_Q/GameObject_Gumshoe_Q_CageTrap.GameObject_Gumshoe_Q_CageTrap_C",
             "anchored",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Gumshoe_Q_CageTrap_Reveal_C",
                 "FXC_Gumshoe_Q_InsideCage_C",
@@ -1979,7 +1979,7 @@ internal static class SourceMotionProfiles
         profiles.Add(new(
             "/Game/Characters/Gumshoe/S0/Ability_E/Pawn_Gumshoe_E_PossessableCamera.Pawn_Gumshoe_E_PossessableCamera_C",
             "anchored",
-            FxSpawnFunctions:
+            EffectPaths:
             [
                 "FXC_Gumshoe_E_Camera_Active_C",
                 "FXC_Gumshoe_E_PossessCamera_C",
@@ -1992,16 +1992,16 @@ internal static class SourceMotionProfiles
                 "FXC_Gumshoe_E_StartDartRemove_C",
                 "FXC_Gumshoe_E_DartRemoveComplete_C"
             ],
-            PersistentDataFunctions: ["Possessed", "IsDeployed"]));
+            FlagFields: ["Possessed", "IsDeployed"]));
         profiles.Add(new("/Game/Characters/Gumshoe/S0/Ability_E/Projectile_Gumshoe_E_CameraTrackingDart.Projectile_Gumshoe_E_CameraTrackingDart_C", "flight"));
         profiles.Add(new(
             "/Game/Characters/Gumshoe/S0/Ability_E/GameObject_RemovableObject_GumshoeTrackingDart.GameObject_RemovableObject_GumshoeTrackingDart_C",
             "anchored",
-            CreatorPathFunctions: ["Target"]));
+            ReferenceFields: ["Target"]));
         profiles.Add(new(
             "/Game/Characters/Gumshoe/S0/Ability_E/Ability_Gumshoe_E_Camera_Dart.Ability_Gumshoe_E_Camera_Dart_C",
             "equipment",
-            CreatorPathFunctions: ["CreatedByCharacter", "AttachParent"]));
+            ReferenceFields: ["CreatedByCharacter", "AttachParent"]));
 
         profiles.AddRange(SmokeProfiles);
         profiles.AddRange(CashewProfiles);

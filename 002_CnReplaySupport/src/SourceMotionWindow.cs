@@ -31,10 +31,10 @@ internal sealed class SourceMotionWindow : IReplayEventSink
     public SourceMotionWindow(ReadWindow[] windows,SourceMotionBinding[] bindings,int pawnMovementSamplingMs=0,
         int observationLimit=65536)
     { readWindows=windows;motionBindings=bindings;movementSamplingMs=pawnMovementSamplingMs;rowLimit=observationLimit;rows=[];
-      effectPaths=new(motionBindings.SelectMany(b=>b.FxSpawnFunctions??[]),StringComparer.Ordinal);
-      proofPaths=new(motionBindings.Where(b=>b.BeginWithFunctions).SelectMany(b=>b.FxSpawnFunctions??[]),StringComparer.Ordinal);
-      effectPrefixes=motionBindings.SelectMany(b=>b.NameContains??[]).Distinct().ToArray();
-      captureAssetProof=motionBindings.Any(b=>b.BeginWithFunctions);
+      effectPaths=new(motionBindings.SelectMany(b=>b.EffectPaths??[]),StringComparer.Ordinal);
+      proofPaths=new(motionBindings.Where(b=>b.EffectPathProof).SelectMany(b=>b.EffectPaths??[]),StringComparer.Ordinal);
+      effectPrefixes=motionBindings.SelectMany(b=>b.EffectPrefixes??[]).Distinct().ToArray();
+      captureAssetProof=motionBindings.Any(b=>b.EffectPathProof);
       captureReclaim=motionBindings.Any(b=>b.Path=="/Game/Characters/AggroBot/S0/Ability_E/Projectile_E_Aggrobot_DiscTurret_PowerWave.Projectile_E_Aggrobot_DiscTurret_PowerWave_C");
       sourceAssets=new();activeEffects=new();stoppedEffects=new();}
 
