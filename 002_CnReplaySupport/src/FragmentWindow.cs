@@ -20,7 +20,7 @@ internal sealed class FragmentWindow : IReplayEventSink
     private readonly List<Observation> rows = new();
     public FragmentWindow(ReadWindow[] windows, bool identityOnly = false) { this.windows = windows; this.identityOnly = identityOnly; }
     SourceMotionCapture Motion => capture ??= new([new(Projectile, "flight", 3)], Add, "stop");
-    IReadOnlyDictionary<uint, (uint Id, string Class)> actors => Motion.Actors;
+    IReadOnlyDictionary<uint, (uint Channel, string Path)> actors => Motion.Actors;
     /// <summary>Evidence rows in event order (after the successful parse).</summary>
     internal IReadOnlyList<Observation> Observations => rows;
 

@@ -12,7 +12,7 @@ using Replay.Valorant.Flashes.Descriptors;
 /// <summary>Selected-window Kayo knife probe with a narrow local reader profile.</summary>
 internal sealed class KnifeWindow : IReplayEventSink
 {
-    private readonly ReadWindow[] rn;
+    private readonly ReadWindow[] windows;
     public const string Blade = "/Game/Characters/Grenadier/S0/Ability_E/Projectile_Grenadier_E_SuppressionBlade.Projectile_Grenadier_E_SuppressionBlade_C";
     public const string Pulse = "/Game/Characters/Grenadier/S0/Ability_E/Gameobject_Grenadier_E_SuppressionPulse.Gameobject_Grenadier_E_SuppressionPulse_C";
     private SourceMotionCapture? capture;
@@ -20,10 +20,10 @@ internal sealed class KnifeWindow : IReplayEventSink
         new SourceMotionBinding(Blade,"flight",3),
         new SourceMotionBinding(Pulse,"anchored")
     ], Add, "knifeRpc", false, false);
-    private IReadOnlyDictionary<uint,(uint Ch,string Key)> objects=>Motion.Actors;
+    private IReadOnlyDictionary<uint,(uint Channel,string Path)> objects=>Motion.Actors;
     private readonly HashSet<(uint Actor, uint Object, ulong Effect, string Source)> active = [];
     private readonly List<Observation> rows = [];
-    public KnifeWindow(ReadWindow[] windows) => rn = windows;
+    public KnifeWindow(ReadWindow[] windows) => this.windows = windows;
     internal IReadOnlyList<Observation> Observations => rows;
     public static int Read(Stream input, ReadWindow[] windows, string sample, string revision, string branch, bool remaining = false)
     {
@@ -39,18 +39,18 @@ internal sealed class KnifeWindow : IReplayEventSink
     }
     private void Add(Observation row)
     {
-        if(!rn.Any(w=>w.StartMs<=row.TimeMs&&row.TimeMs<w.EndMs))return;
+        if(!windows.Any(w=>w.StartMs<=row.TimeMs&&row.TimeMs<w.EndMs))return;
         if(rows.Count>=8192)throw new InvalidDataException("Selected knife observations exceed budget.");
         rows.Add(row);
     }
     public void Emit(ReplayEvent ev)
     {
         int ms=SelectedPrefixReader.Milliseconds(ev.TimeSeconds);
-        if(!rn.Any(w=>w.StartMs<=ms&&ms<w.EndMs))return;
+        if(!windows.Any(w=>w.StartMs<=ms&&ms<w.EndMs))return;
         if(Motion.Handle(ev,ms))return;
         if(ev is RpcReceived r && objects.TryGetValue(r.ActorNetGuid,out var knife) && r.FunctionName is "MulticastStopProjectile"or"Expand Sphere"or"Trigger HUD Notification"){
             var targets=r.Payload is KnifeTargetsParameters q&&q.Targets is not null?q.Targets.Select((v,i)=>(V:v,I:i)).Where(x=>x.V.Character is {NetGuid:not 0}).ToDictionary(x=>$"target:{x.I}",x=>x.V.Character!.Value.NetGuid):null;
-            Add(new("knifeRpc",ms,ev.PacketId,r.ActorNetGuid,r.ChannelIndex,knife.Key,null,r.FunctionName,null,r.PayloadBits,r.ParsedBits,r.WasDecoded,null,null,null,null,null,null,null,r.FunctionHandle,null,null,null,r.Payload is KnifeTargetsParameters d&&d.HasDecoded(nameof(KnifeTargetsParameters.Targets)),References:targets,ExpansionSeconds:r.Payload is KnifeExpandParameters e?e.Seconds:null));return;
+            Add(new("knifeRpc",ms,ev.PacketId,r.ActorNetGuid,r.ChannelIndex,knife.Path,null,r.FunctionName,null,r.PayloadBits,r.ParsedBits,r.WasDecoded,null,null,null,null,null,null,null,r.FunctionHandle,null,null,null,r.Payload is KnifeTargetsParameters d&&d.HasDecoded(nameof(KnifeTargetsParameters.Targets)),References:targets,ExpansionSeconds:r.Payload is KnifeExpandParameters e?e.Seconds:null));return;
         }
         if(ev is RpcReceived rpc && rpc.Payload is EffectManagerPlayContinuousParameters play && (play.EffectContainerPath?.EndsWith("FXC_Grenadier_Player_Suppressed_C",StringComparison.Ordinal)??false) && play.EffectId is {} effect)
         {

@@ -22,8 +22,8 @@ internal sealed class SourceMotionWindow : IReplayEventSink
     readonly HashSet<string> effectPaths,proofPaths;
     readonly string[] effectPrefixes;
     readonly bool captureAssetProof,captureReclaim;
-    readonly Dictionary<ValueTuple<uint,uint,ulong,string>,List<ValueTuple<string,int>>> activeEffects;
-    readonly Dictionary<ValueTuple<uint,uint,ulong,string>,List<ValueTuple<string,int>>> stoppedEffects;
+    readonly Dictionary<(uint Actor,uint Object,ulong EffectId,string SourceId),List<(string Path,int Index)>> activeEffects;
+    readonly Dictionary<(uint Actor,uint Object,ulong EffectId,string SourceId),List<(string Path,int Index)>> stoppedEffects;
     readonly SourceEffectAssetPaths sourceAssets;
     int effectIndex;
     RecordedPawnMovement? sampledMovement;
@@ -40,7 +40,7 @@ internal sealed class SourceMotionWindow : IReplayEventSink
 
     internal IReadOnlyList<Observation> Observations=>rows;
 
-    internal IEnumerable<ValueTuple<uint,string,uint>> AssetHints(string[] terms)
+    internal IEnumerable<(uint Guid,string Path,uint OuterGuid)> AssetHints(string[] terms)
         =>sourceAssets.Hints(terms);
 
     public static int Read(Stream input,ReadWindow[] windows,string sample,string revision,string branch,string[]? classPaths=null)
@@ -81,7 +81,7 @@ internal sealed class SourceMotionWindow : IReplayEventSink
         Payload:PossessableActorComponentDescriptor{IsPossessed:bool possessed}component}possession&&
         motion.Actors.TryGetValue(possession.ActorNetGuid,out var actor)&&
         component.HasDecoded("IsPossessed"))
-          Add(new("componentFlag",ms,ev.PacketId,possession.ActorNetGuid,possession.ChannelIndex,actor.Item2,
+          Add(new("componentFlag",ms,ev.PacketId,possession.ActorNetGuid,possession.ChannelIndex,actor.Path,
             Function:"IsPossessed",ValuePresent:possessed,ObjectNetGuid:possession.ObjectNetGuid,
             Decoded:possession.WasDecoded,PayloadBits:possession.PayloadBits,ParsedBits:possession.ParsedBits));
 
@@ -90,7 +90,7 @@ internal sealed class SourceMotionWindow : IReplayEventSink
         &&SelectedEffect(path,play.EffectContainer?.NetGuid)
         &&play.EffectId is{} effectId)
       { int i=CaptureEffect(rpc,ms,play,path,effectId,play.SourceId);
-        ValueTuple<uint,uint,ulong,string> key=new(rpc.ActorNetGuid,rpc.ObjectNetGuid,effectId,play.SourceId);
+        var key=(rpc.ActorNetGuid,rpc.ObjectNetGuid,effectId,play.SourceId);
         if(!activeEffects.TryGetValue(key,out var starts))activeEffects.Add(key,starts=[]);
         starts.Add(new(path,i));}
       else if(rpc.Payload is EffectManagerPlayOneShotParameters shot&&shot.EffectContainerPath is{} shotPath
@@ -100,17 +100,17 @@ internal sealed class SourceMotionWindow : IReplayEventSink
         &&activeEffects.TryGetValue(new(rpc.ActorNetGuid,rpc.ObjectNetGuid,updateId,update.SourceId),out var updateStarts))
           CaptureUpdate(rpc,ms,update,updateStarts);
       else if(rpc.Payload is EffectManagerStopContinuousParameters{EffectId:{} stopId}stop)
-      { var key=new ValueTuple<uint,uint,ulong,string>(rpc.ActorNetGuid,rpc.ObjectNetGuid,stopId,stop.SourceId);
+      { var key=(rpc.ActorNetGuid,rpc.ObjectNetGuid,stopId,stop.SourceId);
         bool reused=!activeEffects.Remove(key,out var value);
         if(reused&&!stoppedEffects.TryGetValue(key,out value))return;
         stoppedEffects[key]=value!;
         int stopOrdinal=effectIndex++;
         Add(new("effectEnd",ms,ev.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,
-          value!.All(start=>start.Item1==value[0].Item1)?value[0].Item1:rpc.FunctionExportPath,Function:rpc.FunctionName,
+          value!.All(start=>start.Path==value[0].Path)?value[0].Path:rpc.FunctionExportPath,Function:rpc.FunctionName,
           ObjectNetGuid:rpc.ObjectNetGuid,EffectId:stopId,SourceId:stop.SourceId,Detail:reused?"repeated-stop-callback":value.Count==1?null:"multiple-recorded-starts-no-unique-pair",
-          Arguments:value.Count==1?null:value.ToDictionary(start=>"EffectStart/"+start.Item2,start=>start.Item1),Decoded:rpc.WasDecoded,
-          PayloadBits:rpc.PayloadBits,ParsedBits:rpc.ParsedBits,Restriction:stopOrdinal,StartRestriction:value.Count==1?value[0].Item2:null));
-        CaptureStopLiterals(rpc,ms,stop,value[0].Item1,stopOrdinal);}
+          Arguments:value.Count==1?null:value.ToDictionary(start=>"EffectStart/"+start.Index,start=>start.Path),Decoded:rpc.WasDecoded,
+          PayloadBits:rpc.PayloadBits,ParsedBits:rpc.ParsedBits,Restriction:stopOrdinal,StartRestriction:value.Count==1?value[0].Index:null));
+        CaptureStopLiterals(rpc,ms,stop,value[0].Path,stopOrdinal);}
     }
 
     bool SelectedEffect(string path,uint? guid)
@@ -205,10 +205,10 @@ internal sealed class SourceMotionWindow : IReplayEventSink
               ParsedBits:rpc.ParsedBits,Restriction:index));
     }
 
-    void CaptureUpdate(Replay.Models.Events.RpcReceived rpc,int ms,EffectManagerUpdateContinuousParameters update,List<ValueTuple<string,int>> starts)
+    void CaptureUpdate(Replay.Models.Events.RpcReceived rpc,int ms,EffectManagerUpdateContinuousParameters update,List<(string Path,int Index)> starts)
     {
         int index=effectIndex++;
-        string path=starts.All(start=>start.Item1==starts[0].Item1)?starts[0].Item1:rpc.FunctionExportPath;
+        string path=starts.All(start=>start.Path==starts[0].Path)?starts[0].Path:rpc.FunctionExportPath;
         Capture(new("effectUpdate",ms,rpc.PacketId,rpc.ActorNetGuid,rpc.ChannelIndex,path,Function:rpc.FunctionName,
             ObjectNetGuid:rpc.ObjectNetGuid,EffectId:update.EffectId,SourceId:update.SourceId,
             Detail:starts.Count==1?"recorded-active-effect-key":"multiple-recorded-starts-no-unique-pair",StartRestriction:index));
