@@ -28,22 +28,22 @@ internal sealed class FoundationCapture : IReplayEventSink
 
     internal const string Revision =
         "157f376b26bedc58e996b8bd9d3ea50adeac5aaa";
-    private readonly string eq;
-    private readonly bool er;
+    private readonly string sample;
+    private readonly bool preview;
     private List<DataChunk> dataChunks = [];
     private long rows, gunfireRows;
     private readonly Dictionary<string, long> kinds = [], failures = [];
     private readonly HashSet<uint> characters = [], movementCharacters = [];
-    private readonly Dictionary<uint, (int T, bool E)> lastMovement = [];
-    private readonly Dictionary<(string K, uint A), string> lastPreviewState = [];
+    private readonly Dictionary<uint, (int TimeMs, bool Error)> lastMovement = [];
+    private readonly Dictionary<(string Kind, uint Actor), string> lastPreviewState = [];
     private int lastMs;
     private long movementErrors;
     private long movementReceived;
 
     public FoundationCapture(string sample, bool preview)
     {
-        eq = sample;
-        er = preview;
+        this.sample = sample;
+        this.preview = preview;
     }
 
     private static List<DataChunk> IndexDataChunks(byte[] contents, int start, int firstIndex)
@@ -72,7 +72,7 @@ internal sealed class FoundationCapture : IReplayEventSink
     private void Write(string kind, ReplayEvent ev, object data,
         uint? stateActor = null)
     {
-        if (er && stateActor is { } actor)
+        if (preview && stateActor is { } actor)
         {
             JsonElement element = JsonSerializer.SerializeToElement(data, Json);
             string raw = element.GetRawText();
@@ -115,7 +115,7 @@ internal sealed class FoundationCapture : IReplayEventSink
             object? raw = p.GetType().GetProperty(name)?.GetValue(p);
             f[name] = name == "Subject" && raw is string subject
                 ? Convert.ToHexStringLower(SHA256.HashData(
-                    Encoding.UTF8.GetBytes(eq + ":" + subject)))
+                    Encoding.UTF8.GetBytes(sample + ":" + subject)))
                 : Value(raw);
         }
         return f;
@@ -127,23 +127,23 @@ internal sealed class FoundationCapture : IReplayEventSink
         switch (ev)
         {
             case ActorSpawned s
-                when !er || s.ArchetypePath == "Default__BaseTeamState":
+                when !preview || s.ArchetypePath == "Default__BaseTeamState":
                 Write("spawn", ev, new {
                     channel = s.ActorNetGuid, archetypeChannel = s.ChannelIndex,
                     @class = s.ReplicationClassPath,
                     archetype = s.ArchetypePath,
                     location = Point(s.Location), rotation = s.Rotation});
                 break;
-            case ActorClosed c: if (!er) Write("close", ev, new {
+            case ActorClosed c: if (!preview) Write("close", ev, new {
                 channel = c.ActorNetGuid, archetypeChannel = c.ChannelIndex}); break;
-            case RemoteCharacterMovementReceived m when !er:
+            case RemoteCharacterMovementReceived m when !preview:
                 movementReceived++;
                 movementCharacters.Add(m.ShooterCharacterNetGuidValue);
                 int t = Ms(m);
                 bool error = m.Move.ErrorSentinel || (m.Move.Position.X < -49000 &&
                     m.Move.Position.Z < -49000);
-                if (lastMovement.TryGetValue(m.ShooterCharacterNetGuidValue, out var l) &&
-                    l.E == error && t - l.T < 50) break;
+                if (lastMovement.TryGetValue(m.ShooterCharacterNetGuidValue, out var last) &&
+                    last.Error == error && t - last.TimeMs < 50) break;
                 lastMovement[m.ShooterCharacterNetGuidValue] = (t, error);
                 Write("move", ev, new object[] {
                     m.ShooterCharacterNetGuidValue, m.Move.Timestamp,
@@ -151,9 +151,9 @@ internal sealed class FoundationCapture : IReplayEventSink
                     m.Move.RawYaw, m.Move.RawPitch, m.MoveIndex, m.UpdateIndex,
                     m.Move.ErrorSentinel});
                 break;
-            case ValorantRoundPhaseChanged r when !er: Write("round-phase", ev, new {
+            case ValorantRoundPhaseChanged r when !preview: Write("round-phase", ev, new {
                 actor = r.ActorNetGuid, phase = r.Phase.ToString()}); break;
-            case ValorantShotReceived c when !er:
+            case ValorantShotReceived c when !preview:
                 if (++gunfireRows > 200000)
                     throw new InvalidDataException("Gunfire observation limit reached.");
                 Console.Error.WriteLine(JsonSerializer.Serialize(new {
@@ -165,7 +165,7 @@ internal sealed class FoundationCapture : IReplayEventSink
                     ActorNetGuid: var guid, Payload: GenericAgentDescriptor p
                 } e:
                 characters.Add(guid);
-                Dictionary<string, object?> character = er
+                Dictionary<string, object?> character = preview
                     ? Fields(p, ["PlayerState", "IsPlayerCharacter"])
                     : Fields(p, ["PlayerState", "Owner", "Instigator",
                     "Controller", "IsPlayerCharacter", "CrouchHeld"]);
@@ -177,21 +177,21 @@ internal sealed class FoundationCapture : IReplayEventSink
                 break;
             case ExportGroupReceived { ActorNetGuid: var guid,
                 Payload: FoundationPlayerState state } e:
-                Dictionary<string, object?> player = er
+                Dictionary<string, object?> player = preview
                     ? Fields(state, ["SpawnedCharacter", "AssignedTeamState"])
                     : Fields(state, ["PlayerId", "PlayerState", "Subject",
                         "SpawnedCharacter", "PossessedCharacter",
                         "PlayerInfo", "AssignedTeamState"]);
-                if (er && player.Count == 0) break;
+                if (preview && player.Count == 0) break;
                 Write("player-state", ev, new {
                     guid, fields = player, decoded = e.WasDecoded,
                     bits = e.PayloadBits, parsed = e.ParsedBits}, guid); break;
             case ExportGroupReceived { ActorNetGuid: var guid,
                 Payload: FoundationTeamState state } e:
-                Dictionary<string, object?> team = er
+                Dictionary<string, object?> team = preview
                     ? Fields(state, ["TeamRole", "Wins"])
                     : Fields(state, ["InitialRole", "TeamRole", "Wins"]);
-                if (er && team.Count == 0) break;
+                if (preview && team.Count == 0) break;
                 Write("team-state", ev, new {
                     guid, fields = team, decoded = e.WasDecoded,
                     bits = e.PayloadBits, parsed = e.ParsedBits}, guid); break;
@@ -201,19 +201,19 @@ internal sealed class FoundationCapture : IReplayEventSink
                     state.DecodedProperties.Contains("RoundResults") &&
                     state.RoundResults is AresRoundResultsUpdate rr)
                 {
-                    DataChunk? matchingRoundResult =
+                    DataChunk? matchingChunk =
                         dataChunks.Where(c => c.StartMs <= Ms(ev) && Ms(ev) <= c.EndMs)
                         .Take(2).ToArray() is [var match] ? match : null;
                     Write("round-result", ev, new {
                         guid, channel = e.ChannelIndex,
-                        chunk = matchingRoundResult,
+                        chunk = matchingChunk,
                         count = rr.DeclaredCount,
                         decoded = rr.Updates.Select(row => new {
                             round = row.RoundNumber, winner = row.WinningTeam,
                             role = row.WinningTeamRole,
                             result = row.RoundResult})});
                 }
-                Dictionary<string, object?> game = er
+                Dictionary<string, object?> game = preview
                     ? Fields(state, ["MatchState", "CompletionState",
                     "WinningTeam"])
                 : Fields(state, ["RoundNumber", "Phase", "BombState",
@@ -226,7 +226,7 @@ internal sealed class FoundationCapture : IReplayEventSink
                     guid, fields = game, decoded = e.WasDecoded,
                     bits = e.PayloadBits, parsed = e.ParsedBits}, guid); break;
             case ExportGroupReceived { ActorNetGuid: var guid,
-                Payload: TimedBombDescriptor state } e when !er:
+                Payload: TimedBombDescriptor state } e when !preview:
                 Write("spike-state", ev, new {
                     guid, fields = Fields(state, [.. state.DecodedProperties]),
                     decoded = e.WasDecoded, bits = e.PayloadBits,
@@ -234,7 +234,7 @@ internal sealed class FoundationCapture : IReplayEventSink
             case RpcReceived rpc:
                 if (rpc is { Payload: RemoteCharacterUpdateBatch b })
                     movementErrors += b.MovementParseErrorCount;
-                if (!er && rpc.FunctionName.StartsWith("Bomb", StringComparison.Ordinal) &&
+                if (!preview && rpc.FunctionName.StartsWith("Bomb", StringComparison.Ordinal) &&
                     rpc.FunctionExportPath.StartsWith(
                     "/Game/GameModes/Components/Comp_BombEvents.Comp_BombEvents_C:",
                     StringComparison.Ordinal))
