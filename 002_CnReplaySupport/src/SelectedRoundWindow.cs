@@ -38,9 +38,9 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
     "/Script/ShooterGame.ShooterGameState:ClientResetRound",
     "/Script/ShooterGame.ShooterGameState:MulticastEndRound"
     });
-    ReadWindow[] vl = windows;
-    string vm = mode;
-    readonly int[] _starts = Enumerable.ToArray(Enumerable.Select(windows, w => w.StartMs));
+    ReadWindow[] _windows = windows;
+    string _mode = mode;
+    readonly int[] _starts = windows.Select(w => w.StartMs).ToArray();
     readonly HashSet<(uint, uint, uint, uint, ulong)> _nativeBlinds = [];
     ValorantActorOwnerObserved? _owner;
     readonly HashSet<(uint, uint, ulong, string)> _targetEffects = new();
@@ -64,17 +64,17 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
         var ms = checked((int)Math.Round(ev.TimeSeconds * 1000, MidpointRounding.AwayFromZero));
         var index = Array.BinarySearch(_starts, ms);
         if (index < 0) index = ~index - 1;
-        var selected = index >= 0 && ms < vl[index].EndMs;
-        if (vm == "hush-redirect") {
+        var selected = index >= 0 && ms < _windows[index].EndMs;
+        if (_mode == "hush-redirect") {
             if (selected) EmitHush(ev, ms);
             return;
         }
-        switch (vm) {
+        switch (_mode) {
             case "curveball" or "curveball-match" or "flashdrive" or "summit-flashes":
                 if (selected) {
-                    if (vm == "summit-flashes") EmitHush(ev, ms);
+                    if (_mode == "summit-flashes") EmitHush(ev, ms);
                     EmitFlash(ev, ms);
-                    if (vm == "curveball-match")
+                    if (_mode == "curveball-match")
                         FlashEffectWindow.AppendEffect(ev, ms, Observations, "FXC_Phoenix_E_Blinded_Production_C");
                 }
                 return;
@@ -120,7 +120,7 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                 break;
         }
     }
-    bool IsSelectedFlash(ValorantFlashKind? kind) => vm switch {
+    bool IsSelectedFlash(ValorantFlashKind? kind) => _mode switch {
         "flashdrive" => kind is ValorantFlashKind.CurveBoss or ValorantFlashKind.CurveMinion,
         "summit-flashes" => kind == ValorantFlashKind.Rework,
         _ => kind is ValorantFlashKind.Production or ValorantFlashKind.Heat
@@ -157,7 +157,7 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                         null, null, null, null, null, "StopProjectileRpc", Handle: call.FunctionHandle));
                     break;
                 }
-                if (vm == "hush-redirect" &&
+                if (_mode == "hush-redirect" &&
                     call.FunctionName is "DetachProjectileForRedirect" or "MulticastStartPostRedirectCosmeticTrail" or "MulticastUnhideFromHolster")
                     Add(new("redirectRpc", ms, ev.PacketId, call.ActorNetGuid, call.ChannelIndex,
                         projectile.Path, Function: call.FunctionName, PayloadBits: call.PayloadBits, ParsedBits: call.ParsedBits,
@@ -165,20 +165,20 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                 break;
             case ExportGroupReceived export when export.IsActor && !export.IsDeleted &&
                 export.Payload is AbilityActorDescriptor ability:
-                if (vm != "hush-redirect" || export.ExportGroupPath is not { } exportPath ||
+                if (_mode != "hush-redirect" || export.ExportGroupPath is not { } exportPath ||
                     !HushKinds.ContainsKey(exportPath)) break;
-                if (((ExportGroupDescriptor)ability).HasDecoded("Selected Point") &&
+                if (ability.HasDecoded("Selected Point") &&
                     Point(ability.SelectedPoint) is { } point)
                     Add(new("selectedPoint", ms, ev.PacketId, export.ActorNetGuid,
                         export.ChannelIndex, exportPath, point, "Selected Point"));
-                if (((ExportGroupDescriptor)ability).HasDecoded("ReplicatedMovement") &&
+                if (ability.HasDecoded("ReplicatedMovement") &&
                     Point(ability.ReplicatedMovement?.Location) is { } movement)
                     Add(new("movement", ms, ev.PacketId, export.ActorNetGuid, export.ChannelIndex,
                         exportPath, movement, "ReplicatedMovement"));
                 break;
             case ExportGroupReceived owner when owner.WasDecoded && !owner.IsDeleted &&
                 owner.Payload is BlindManagerComponentDescriptor descriptor &&
-                ((ExportGroupDescriptor)descriptor).HasDecoded("ActiveBlinds") && descriptor.ActiveBlinds is { } blinds:
+                descriptor.HasDecoded("ActiveBlinds") && descriptor.ActiveBlinds is { } blinds:
                 foreach (var blind in blinds) {
                     if (blind?.CausingActor is not { NetGuid: > 0 } cause ||
                         !_actors.TryGetValue(cause.NetGuid, out var actor) || blind.EffectId is not ulong effectId) continue;
@@ -209,7 +209,7 @@ sealed class SelectedRoundWindow(ReadWindow[] windows, string mode) :
                     exploded.FlashKind.ToString(), null, null, null, null, null, null, null, null, null, null, null,
                     exploded.Evidence.ToString()));
                 break;
-            case RpcReceived call when vm is "curveball" or "curveball-match" &&
+            case RpcReceived call when _mode is "curveball" or "curveball-match" &&
                 call.Payload is EffectManagerPlayOneShotParameters play &&
                 play.EffectContainer is { NetGuid: > 0 } container && play.EffectContainerPath is { } effectPath &&
                 (effectPath.EndsWith("FXC_Phoenix_E_ThrowRight_Production_C", StringComparison.Ordinal) ||
