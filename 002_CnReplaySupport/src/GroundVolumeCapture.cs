@@ -37,13 +37,7 @@ internal sealed class GroundVolumeCapture
     internal GroundVolumeCapture(bool extensionOnly = false)
     {
         this.extensionOnly = extensionOnly;
-        SourceMotionBinding[] primary = Profiles;
-        var all = new SourceMotionBinding[primary.Length + ExtendedProfiles.Length];
-        int offset = 0;
-        primary.AsSpan().CopyTo(all.AsSpan(offset, primary.Length));
-        offset += primary.Length;
-        ExtendedProfiles.AsSpan().CopyTo(all.AsSpan(offset, ExtendedProfiles.Length));
-        offset += ExtendedProfiles.Length;
+        SourceMotionBinding[] all = [.. Profiles, .. ExtendedProfiles];
         motion = new SourceMotionCapture(
             all,
             row =>

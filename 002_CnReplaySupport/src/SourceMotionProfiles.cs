@@ -1862,7 +1862,7 @@ internal static class SourceMotionProfiles
             new("/Game/Characters/Rift/S0/Ability_4/BlackHole/GameObject_Rift_4_BlackHole.GameObject_Rift_4_BlackHole_C", "anchored"),
             new("/Game/Characters/Rift/S0/Ability_Q/GameObject_Rift_Q_FlashBurst.GameObject_Rift_Q_FlashBurst_C", "anchored", FlagFields: ["Hidden"]),
             new("/Game/Characters/Rift/S0/Ability_X/WorldTargeting/GlobalWall/GameObject_Rift_X_GlobalWall.GameObject_Rift_X_GlobalWall_C", "anchored"),
-            new("/Game/Characters/Cable/S0/Ability_E/Projectile_CableJam_InAir.Projectile_CableJam_InAir_C", "flight", new uint?(3)),
+            new("/Game/Characters/Cable/S0/Ability_E/Projectile_CableJam_InAir.Projectile_CableJam_InAir_C", "flight", 3),
             new("/Game/Characters/Cable/S0/Ability_E/GameObject_CableJamRoot.GameObject_CableJamRoot_C", "anchored"),
             new(
                 "/Game/Characters/Cable/S0/Ability_E/GameObject_CableJam_CableDeployer_Precomputed.GameObject_CableJam_CableDeployer_Precomputed_C",
@@ -1877,7 +1877,7 @@ internal static class SourceMotionProfiles
                 "/Game/Characters/Cable/S0/Ability_Q/GameObject_SoundSensor_SweetSpotFissure.GameObject_SoundSensor_SweetSpotFissure_C",
                 "anchored",
                 PhaseFunctions: ["DetonateZone"]),
-            new("/Game/Characters/Cable/S0/Ability_4/Projectile_Cable_4_NetToss.Projectile_Cable_4_NetToss_C", "flight", new uint?(3)),
+            new("/Game/Characters/Cable/S0/Ability_4/Projectile_Cable_4_NetToss.Projectile_Cable_4_NetToss_C", "flight", 3),
             new(
                 "/Game/Characters/Cable/S0/Ability_4/Patch_Cable_4_NetToss.Patch_Cable_4_NetToss_C",
                 "anchored",
@@ -1912,9 +1912,9 @@ internal static class SourceMotionProfiles
                 PhaseFunctions: ["MulticastOnItemMovedToPersistentData"],
                 EffectPrefixes: ["FXC_Smonk"],
                 EffectPathProof: true),
-            new("/Game/Characters/Grenadier/S0/Ability_E/Projectile_Grenadier_E_SuppressionBlade.Projectile_Grenadier_E_SuppressionBlade_C", "flight", new uint?(3)),
+            new("/Game/Characters/Grenadier/S0/Ability_E/Projectile_Grenadier_E_SuppressionBlade.Projectile_Grenadier_E_SuppressionBlade_C", "flight", 3),
             new(KayoPulse, "anchored"),
-            new("/Game/Characters/Grenadier/S0/Ability_Q/Projectile_Grenadier_Q_SemtexBasic.Projectile_Grenadier_Q_SemtexBasic_C", "flight", new uint?(3)),
+            new("/Game/Characters/Grenadier/S0/Ability_Q/Projectile_Grenadier_Q_SemtexBasic.Projectile_Grenadier_Q_SemtexBasic_C", "flight", 3),
             new("/Game/Characters/Grenadier/S0/Ability_4/Projectile_C_Grenadier_Flash.Projectile_C_Grenadier_Flash_C", "flight"),
             new("/Game/Characters/Grenadier/S0/Ability_4/Projectile_C_Grenadier_Flash_Underhand.Projectile_C_Grenadier_Flash_Underhand_C", "flight"),
             new("/Game/Characters/Phoenix/S0/Ability_E/Production/Projectile_Phoenix_E_FlareCurve_Synced_Left.Projectile_Phoenix_E_FlareCurve_Synced_Left_C", "flight"),
@@ -1923,8 +1923,8 @@ internal static class SourceMotionProfiles
             new("/Game/Characters/Paprika/S0/Ability_Q/Projectile_Paprika_Q_RedirectFlash.Projectile_Paprika_Q_RedirectFlash_C", "flight"),
             new("/Game/Characters/Paprika/S0/Ability_Q/Projectile_Paprika_Q_RedirectFlash_Underhand.Projectile_Paprika_Q_RedirectFlash_Underhand_C", "flight"),
             new("/Game/Characters/Hunter/S0/Ability_Q/Projectile_Hunter_Q_RevealBolt.Projectile_Hunter_Q_RevealBolt_C", "flight"),
-            new("/Game/Characters/Hunter/S0/Ability_4/Projectile_Hunter_4_ExplosiveBolt.Projectile_Hunter_4_ExplosiveBolt_C", "flight", new uint?(3)),
-            new("/Game/Characters/Smonk/S0/Ability_Q/DebuffKnife/DecayLauncher/Projectile_Smonk_DecayNade.Projectile_Smonk_DecayNade_C", "flight", new uint?(3))
+            new("/Game/Characters/Hunter/S0/Ability_4/Projectile_Hunter_4_ExplosiveBolt.Projectile_Hunter_4_ExplosiveBolt_C", "flight", 3),
+            new("/Game/Characters/Smonk/S0/Ability_Q/DebuffKnife/DecayLauncher/Projectile_Smonk_DecayNade.Projectile_Smonk_DecayNade_C", "flight", 3)
         };
 
         profiles.Add(new(
@@ -1933,7 +1933,7 @@ internal static class SourceMotionProfiles
             EffectPaths: ["FXC_SmonkDeception_C"]));
 
         profiles.Add(new("/Game/Characters/Deadeye/S0/Ability_4/Projectile_Deadeye_4_Trap_Dart.Projectile_Deadeye_4_Trap_Dart_C", "flight"));
-        profiles.Add(new("/Game/Characters/Gumshoe/S0/Ability_Q/Projectile_Gumshoe_Q_CageTrap.Projectile_Gumshoe_Q_CageTrap_C", "flight", new uint?(3)));
+        profiles.Add(new("/Game/Characters/Gumshoe/S0/Ability_Q/Projectile_Gumshoe_Q_CageTrap.Projectile_Gumshoe_Q_CageTrap_C", "flight", 3));
         profiles.Add(new(
             Tripwire,
             "anchored",
