@@ -38,9 +38,9 @@ internal sealed class CnGameModePaths : IReplayPathAliasProvider
     internal static DescriptorCatalog Wrap(DescriptorCatalog source)
     {
         var wrapped = new DescriptorCatalog { PathAliasProvider = new CnGameModePaths(source.PathAliasProvider) };
-        foreach (var class_ in source.SubobjectClassPaths)
+        foreach (var subobject in source.SubobjectClassPaths)
         {
-            wrapped.AddSubobjectClassPath(class_.Key, class_.Value);
+            wrapped.AddSubobjectClassPath(subobject.Key, subobject.Value);
         }
 
         foreach (var definition in source.ExportGroupDefinitions)

@@ -58,21 +58,21 @@ internal sealed class DisplacementWindow : IReplayEventSink
                 return;
             case ExportGroupReceived { IsActor: true, IsDeleted: false } group when group.Payload is AbilityActorDescriptor owner:
             {
-                if (Class(group.ExportGroupPath) is not string group_class) return;
+                if (Class(group.ExportGroupPath) is not string groupClass) return;
                 var refs = ActorOwnerReferences.Read(owner);
                 foreach (var (role, reference) in new (string, uint?)[] { ("Owner", refs.Owner), ("Instigator", refs.Instigator),
                     ("CreatedByCharacter", refs.Creator), ("Projectile", owner.Projectile?.NetGuid) })
-                    if (reference is > 0) Add(new("reference", ms, ev.PacketId, group.ActorNetGuid, group.ChannelIndex, group_class, null, role, reference));
+                    if (reference is > 0) Add(new("reference", ms, ev.PacketId, group.ActorNetGuid, group.ChannelIndex, groupClass, null, role, reference));
                 if (owner.HasDecoded("ReplicatedMovement") && Point(owner.ReplicatedMovement?.Location) is { } movement)
-                    Add(new("movement", ms, ev.PacketId, group.ActorNetGuid, group.ChannelIndex, group_class, movement));
+                    Add(new("movement", ms, ev.PacketId, group.ActorNetGuid, group.ChannelIndex, groupClass, movement));
                 if (owner.HasDecoded("Selected Point") && Point(owner.SelectedPoint) is { } selected)
-                    Add(new("selectedPoint", ms, ev.PacketId, group.ActorNetGuid, group.ChannelIndex, group_class, selected));
+                    Add(new("selectedPoint", ms, ev.PacketId, group.ActorNetGuid, group.ChannelIndex, groupClass, selected));
                 return;
             }
-            case RpcReceived rpc when actors.TryGetValue(rpc.ActorNetGuid, out var rpc_actor) && rpc.ChannelIndex == rpc_actor.Channel
-                && rpc.FunctionExportPath == rpc_actor.Class + ":" + rpc.FunctionName && rpc.FunctionName is
+            case RpcReceived rpc when actors.TryGetValue(rpc.ActorNetGuid, out var tracked) && rpc.ChannelIndex == tracked.Channel
+                && rpc.FunctionExportPath == tracked.Class + ":" + rpc.FunctionName && rpc.FunctionName is
                     "MulticastStopProjectile" or "DetachProjectileForRedirect" or "MulticastStartPostRedirectCosmeticTrail": Add(new("rpc",
-                        ms, ev.PacketId, rpc.ActorNetGuid, rpc.ChannelIndex, rpc_actor.Class, null, rpc.FunctionName,
+                        ms, ev.PacketId, rpc.ActorNetGuid, rpc.ChannelIndex, tracked.Class, null, rpc.FunctionName,
                         Handle: rpc.FunctionHandle, Decoded: rpc.WasDecoded, PayloadBits: rpc.PayloadBits,
                         ParsedBits: rpc.ParsedBits)); return;
             case RpcReceived rpc when rpc.Payload is EffectManagerPlayOneShotParameters one:

@@ -66,11 +66,11 @@ internal sealed class PawnAbilityWindow:IReplayEventSink
  static double[]Point(FVector?value)=>value is {}v&&double.IsFinite(v.X)&&double.IsFinite(v.Y)&&double.IsFinite(v.Z)?[v.X,v.Y,v.Z]:null;
  internal static void ConfigureWingman(DescriptorCatalog catalog)
  {
-  var destroyed=StealthDescriptors.CreateClassNetCacheDescriptors().SelectMany(c=>c.FunctionFields).Single(f=>f.Name=="MulticastStopProjectile");
+  var noParameters=StealthDescriptors.CreateClassNetCacheDescriptors().SelectMany(c=>c.FunctionFields).Single(f=>f.Name=="MulticastStopProjectile").Decoder;
   foreach(var orb in new[]{WingmanOrb,WingmanPlantOrb})catalog.Add(new AbilityActorDescriptor(orb,new HashSet<string>{"Owner","Instigator","bHidden","Position"},ERotatorQuantization.Exact));
   catalog.Add(new ClassNetCacheDescriptor(Wingman+"_ClassNetCache",[
-   new RpcDescriptor{Name="Activate Seek",FunctionExportPath=Wingman+":Activate Seek",Categories=ExportCategory.ClassNetCacheFunction,Decoder=destroyed.Decoder},
-   new RpcDescriptor{Name="Bot Using Feedback",FunctionExportPath=Wingman+":Bot Using Feedback",Categories=ExportCategory.ClassNetCacheFunction,Decoder=destroyed.Decoder},
+   new RpcDescriptor{Name="Activate Seek",FunctionExportPath=Wingman+":Activate Seek",Categories=ExportCategory.ClassNetCacheFunction,Decoder=noParameters},
+   new RpcDescriptor{Name="Bot Using Feedback",FunctionExportPath=Wingman+":Bot Using Feedback",Categories=ExportCategory.ClassNetCacheFunction,Decoder=noParameters},
    new RpcDescriptor{Name="HandleTargetSelected",FunctionExportPath=Wingman+":HandleTargetSelected",Categories=ExportCategory.ClassNetCacheFunction,ParameterDescriptor=new AbilityObjectParameters(Wingman+":HandleTargetSelected","TargetCharacter")},
    new RpcDescriptor{Name="Attack",FunctionExportPath=Wingman+":Attack",Categories=ExportCategory.ClassNetCacheFunction,ParameterDescriptor=new AbilityObjectParameters(Wingman+":Attack","AttackTarget")},
    new RpcDescriptor{Name="InitializeTypeOfBot",FunctionExportPath=Wingman+":InitializeTypeOfBot",Categories=ExportCategory.ClassNetCacheFunction,ParameterDescriptor=new WingmanTypeParameters()}
@@ -80,10 +80,10 @@ internal sealed class PawnAbilityWindow:IReplayEventSink
  {
   catalog.AddSubobjectClassPath("InteractableUser",new ReclaimUserDescriptor().Path);
   catalog.Add(new ReclaimUserDescriptor());
-  var destroyed=StealthDescriptors.CreateClassNetCacheDescriptors().SelectMany(c=>c.FunctionFields).Single(f=>f.Name=="MulticastStopProjectile");
+  var noParameters=StealthDescriptors.CreateClassNetCacheDescriptors().SelectMany(c=>c.FunctionFields).Single(f=>f.Name=="MulticastStopProjectile").Decoder;
   catalog.Add(new AbilityActorDescriptor(DizzyOrb,new HashSet<string>{"Owner","Instigator","bHidden","Position"},ERotatorQuantization.Exact));
   catalog.Add(new ClassNetCacheDescriptor(Dizzy+"_ClassNetCache",new[]{
-   new RpcDescriptor{Name="MulticastOnProjectileFired",FunctionExportPath=Dizzy+":MulticastOnProjectileFired",Categories=ExportCategory.ClassNetCacheFunction,Decoder=destroyed.Decoder},
+   new RpcDescriptor{Name="MulticastOnProjectileFired",FunctionExportPath=Dizzy+":MulticastOnProjectileFired",Categories=ExportCategory.ClassNetCacheFunction,Decoder=noParameters},
    new RpcDescriptor{Name="MulticastPlayProjectileAudio",FunctionExportPath=Dizzy+":MulticastPlayProjectileAudio",Categories=ExportCategory.ClassNetCacheFunction,ParameterDescriptor=new DizzyTargetsParameters()},
    new RpcDescriptor{Name="Destroyed Logic",FunctionExportPath=Dizzy+":Destroyed Logic",Categories=ExportCategory.ClassNetCacheFunction,ParameterDescriptor=new DizzyDestroyedParameters()}
   }));

@@ -54,7 +54,7 @@ static class Program
             }
             var selected = Selection(args);
             using var input = new FileStream(selected.Path, FileMode.Open, FileAccess.Read, FileShare.Read);
-            if (input.Length != selected.Bytes || Convert.ToHexStringLower(SHA256.HashData(input)) is var hash && hash != selected.Hash)
+            if (input.Length != selected.Bytes || Convert.ToHexStringLower(SHA256.HashData(input)) != selected.Hash)
                 throw new InvalidDataException("Unsupported source identity.");
             input.Position = 0;
             if (selected.Kind == "motion")

@@ -52,9 +52,9 @@ internal sealed class SourceMotionCapture
     Emit("phase",ms,v,v.ActorNetGuid,v.ChannelIndex,b.Path,name:v.FunctionName,payloadBits:v.PayloadBits,parsedBits:v.ParsedBits,decoded:v.WasDecoded,objectNetGuid:v.ObjectNetGuid,functionHandle:v.FunctionHandle);
    EmitParameters(v,ms,b.Path);
    return true;
-  case Replay.Models.Events.RpcReceived x when x.Payload is Replay.Valorant.Descriptors.Agents.Gumshoe.TripwireEnemyParameters y&&actors.TryGetValue(x.ActorNetGuid,out var z):
-   if(y.HasDecoded("PairedWire")&&y.PairedWire is {} g)
-    Emit("rpcReference",ms,x,x.ActorNetGuid,x.ChannelIndex,z.Path,name:x.FunctionName,reference:g.NetGuid,payloadBits:x.PayloadBits,parsedBits:x.ParsedBits,decoded:x.WasDecoded,objectNetGuid:x.ObjectNetGuid,field:"PairedWire",functionHandle:x.FunctionHandle);
+  case Replay.Models.Events.RpcReceived rpc when rpc.Payload is Replay.Valorant.Descriptors.Agents.Gumshoe.TripwireEnemyParameters tripwire&&actors.TryGetValue(rpc.ActorNetGuid,out var actor):
+   if(tripwire.HasDecoded("PairedWire")&&tripwire.PairedWire is {} wire)
+    Emit("rpcReference",ms,rpc,rpc.ActorNetGuid,rpc.ChannelIndex,actor.Path,name:rpc.FunctionName,reference:wire.NetGuid,payloadBits:rpc.PayloadBits,parsedBits:rpc.ParsedBits,decoded:rpc.WasDecoded,objectNetGuid:rpc.ObjectNetGuid,field:"PairedWire",functionHandle:rpc.FunctionHandle);
    return true;
   case Replay.Models.Events.RpcReceived sr when actors.TryGetValue(sr.ActorNetGuid,out var sa)&&sr.FunctionExportPath==sa.Path+":MulticastStopProjectile":
    Emit(stopKind,ms,sr,sr.ActorNetGuid,sr.ChannelIndex,sa.Path,name:sr.FunctionName,payloadBits:sr.PayloadBits,parsedBits:sr.ParsedBits,decoded:sr.WasDecoded,functionHandle:sr.FunctionHandle,flag:stopFlag);
@@ -117,8 +117,7 @@ internal sealed class SourceMotionCapture
  }
  foreach(var field in parameters.DecodedProperties)
  {
-  int next=++parameterRows;
-  if(next>8192)throw new InvalidDataException("Function parameter budget exceeded.");
+  if(++parameterRows>8192)throw new InvalidDataException("Function parameter budget exceeded.");
   var value=parameters.GetType().GetProperty(field)?.GetValue(parameters);
   var name=path=="/Game/Characters/AggroBot/S0/Ability_Q/Pawn_Aggrobot_SeekerNade.Pawn_Aggrobot_SeekerNade_C"&&field=="Actor"?rpc.FunctionName switch{"HandleTargetSelected"=>"TargetCharacter","Attack"=>"AttackTarget",_=>field}:field;
   if(value is Replay.Models.Unreal.FVector v&&Point(v) is {} point)
